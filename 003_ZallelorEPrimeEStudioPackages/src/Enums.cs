@@ -26,6 +26,7 @@ namespace Zallelor.EPrime.EStudio.Packages
         {
             Professional = 1 << 30,
             Standard = 1 << 29,
+            StudioCertifiePackageFeature = 1 << 28,
             Evaluation = 1 << 0,
             OpenUniversity = 1 << 1,
         }

@@ -115,16 +115,15 @@ namespace Zallelor.EPrime.EStudio.Packages
 							{
 								// Compare is called on the expected version with the file's
 								// version, so Greater means the file is older than 2.x and Less
-								// means it is newer, yet Greater throws the Newer exception here.
-								// Only major and minor take part, so build and revision
-								// differences load normally.
+								// means it is newer. Only major and minor take part, so build and
+								// revision differences load normally.
 								ZallelorVersion.CompareStatus compStatus = GetSchemaVersion().Compare(pkg.SchemaVersion, ZallelorVersion.CompareLevel.Minor);
 								switch (compStatus)
 								{
 									case ZallelorVersion.CompareStatus.Greater : 
-										throw new SchemaVersionNewerException();
-									case ZallelorVersion.CompareStatus.Less : 
 										throw new SchemaVersionOlderException();
+									case ZallelorVersion.CompareStatus.Less : 
+										throw new SchemaVersionNewerException();
 								}
 
 								// Setting Filename raises the modified flag, so the reset on the
@@ -178,9 +177,7 @@ namespace Zallelor.EPrime.EStudio.Packages
 				pkg = Serialization.LoadObjectFromXml(loadedStream, typeof(Package)) as Package;
 				if (pkg != null)
 				{
-					// The same Compare is used here but Greater throws the Older exception, the
-					// reverse of the mapping in FromFilename. Keep this in mind before sharing a
-					// helper between the two loaders.
+					// The same Compare and the same mapping as in FromFilename.
 					ZallelorVersion.CompareStatus compStatus = GetSchemaVersion().Compare(pkg.SchemaVersion, ZallelorVersion.CompareLevel.Minor);
 					switch (compStatus)
 					{
