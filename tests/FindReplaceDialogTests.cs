@@ -44,12 +44,16 @@ namespace Tests
 
         public void Dispose()
         {
-            foreach (FindReplaceDialog dialog in _dialogs)
-            {
-                // A final close (as at shutdown) unhooks the dialog from the shared state.
-                typeof(Form).GetMethod("OnFormClosed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { new FormClosedEventArgs(CloseReason.ApplicationExitCall) });
-                dialog.Dispose();
-            }
+            _dialogs.ForEach(Release);
+        }
+
+        /// <summary>
+        /// A final close (as at shutdown) unhooks the dialog from the shared state.
+        /// </summary>
+        internal static void Release(Form dialog)
+        {
+            typeof(Form).GetMethod("OnFormClosed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { new FormClosedEventArgs(CloseReason.ApplicationExitCall) });
+            dialog.Dispose();
         }
 
         private FindReplaceDialog Open(bool allDocuments)
@@ -176,31 +180,31 @@ namespace Tests
             FindReplaceState.ShouldProcessAll = false;
             Get<ComboBox>(dialog, "cboLookIn").SelectedIndex = 2;
             Assert.Equal(FindReplaceLookIn.AllDocuments, FindReplaceState.LookIn);
-            string asked = Answer(DialogResult.No, () => Get<Button>(dialog, "btnAll").PerformClick());
+            string asked = Answer(f => f.DialogResult = DialogResult.No, () => Get<Button>(dialog, "btnAll").PerformClick());
             Assert.Equal("Continue Replace All?", asked);
             Assert.False(FindReplaceState.ShouldProcessAll);
             Assert.Equal(1, _requests);
 
-            Answer(DialogResult.Yes, () => Get<Button>(dialog, "btnAll").PerformClick());
+            Answer(f => f.DialogResult = DialogResult.Yes, () => Get<Button>(dialog, "btnAll").PerformClick());
             Assert.True(FindReplaceState.ShouldProcessAll);
             Assert.Equal(2, _requests);
         }
 
         /// <summary>
-        /// Runs action, answering the message box it opens with result; gives the box's title.
+        /// Runs action, answering the modal form it opens with answer; gives the form's title.
         /// </summary>
-        private static string Answer(DialogResult result, Action action)
+        internal static string Answer(Action<Form> answer, Action action)
         {
             string title = null;
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
-                if (box != null)
+                Form modal = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                if (modal != null)
                 {
                     timer.Stop();
-                    title = box.Text;
-                    box.DialogResult = result;
+                    title = modal.Text;
+                    answer(modal);
                 }
             };
             timer.Start();
