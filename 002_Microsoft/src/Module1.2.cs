@@ -6,7 +6,7 @@ using System.Security;
 
 internal partial class Module1
 {
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("mfc140u.dll", EntryPoint = "??0CDialog@@QAE@PB_WPAVCWnd@@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ConstructDialog(CDialog* dialog, char* templateName, CWnd* parentWindow);

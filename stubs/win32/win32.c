@@ -1,6 +1,6 @@
-/* Stand-in for the Win32 functions (kernel32.dll, user32.dll) that the parts call through
- * DllImport. Mono has no Win32; each assembly's .dll.config maps those DLLs to this library.
- * Only the functions the code calls are here.
+/* Stand-in for the Win32 functions (kernel32.dll, user32.dll) and the MFC entry (mfc140u.dll)
+ * that the parts call through DllImport. Mono has no Win32; each assembly's .dll.config maps
+ * those DLLs to this library. Only the functions the code calls are here.
  *
  * kernel32: a module loaded as a data file is the file's bytes in memory; FindResource walks the
  * PE resource directory (type, then name, then the first language) to a data entry, and
@@ -146,4 +146,34 @@ void *LoadResource(void *module, void *resource)
 void *LockResource(void *resourceData)
 {
     return resourceData;
+}
+
+/* user32: the windows are the host's (Windows Forms under Mono), so the MFC stand-in hands in
+ * the function that tells whether a window exists; IsWindow answers through it. */
+typedef int (*window_query_t)(void *window);
+static window_query_t window_exists;
+
+void SetWindowQuery(window_query_t query)
+{
+    window_exists = query;
+}
+
+int IsWindow(void *window)
+{
+    return window && window_exists ? window_exists(window) != 0 : 0;
+}
+
+/* MFC: CDialog::CDialog(LPCTSTR lpszTemplateName, CWnd *pParentWnd), which keeps the template
+ * (a name, or a resource id in the low word) and the parent window. An ELF symbol cannot hold
+ * the decorated name, so the .dll.config maps that entry to this one. */
+typedef struct {
+    const uint16_t *template_name;
+    void *parent;
+} cdialog_t;
+
+cdialog_t *CDialog_CDialog(cdialog_t *dialog, const uint16_t *templateName, void *parentWindow)
+{
+    dialog->template_name = templateName;
+    dialog->parent = parentWindow;
+    return dialog;
 }

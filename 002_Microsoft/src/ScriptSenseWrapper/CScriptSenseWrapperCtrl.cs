@@ -1,12 +1,23 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using Microsoft.VisualC.MFC;
 using ScriptSenseControl;
 
 namespace ScriptSenseWrapper
 {
     internal partial class CScriptSenseWrapperCtrl
     {
+        private readonly CWinFormsControl<ScriptSenseEditor> m_ctrl;
+
+        /// <summary>
+        /// The managed methods of a native control; m_ctrl reads the same holder as Module1 does.
+        /// </summary>
+        internal unsafe CScriptSenseWrapperCtrl(global::CScriptSenseWrapperCtrl* native)
+        {
+            m_ctrl = new CWinFormsControl<ScriptSenseEditor>((ai*)((byte*)native + global::CScriptSenseWrapperCtrl.HolderOffset));
+        }
+
         /// <summary>
         /// IsWindow is false for a zero handle and for a handle whose window has been destroyed.
         /// </summary>

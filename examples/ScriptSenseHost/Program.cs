@@ -1,0 +1,78 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using EBasicExtensionUtilities;
+using Wrapper = ScriptSenseWrapper.CScriptSenseWrapperCtrl;
+
+namespace ScriptSenseHost
+{
+    /// <summary>
+    /// An example container: it creates the ScriptSense control in its window, turns on syntax
+    /// highlighting, line numbers and ScriptSense, sets the DOM text from the extension files in the
+    /// folder given on the command line, offers the control's commands in a menu, polls the
+    /// control's two requests, and calls OnDestroy when it closes.
+    /// </summary>
+    internal static unsafe class Program
+    {
+        [STAThread]
+        private static void Main(string[] args)
+        {
+            Form form = new Form { Text = "ScriptSense", ClientSize = new Size(640, 420) };
+            Panel site = new Panel { Dock = DockStyle.Fill };
+            MenuStrip menu = new MenuStrip();
+            form.Controls.Add(site);
+            form.Controls.Add(menu);
+
+            CScriptSenseWrapperCtrl* control = Module1.CreateControl(site.Handle, site.ClientSize.Width, site.ClientSize.Height);
+            Control window = Control.FromHandle(new IntPtr(*(int*)((byte*)control + 32)));
+            site.Resize += (s, e) => window.Size = site.ClientSize;
+            Wrapper wrapper = new Wrapper(control);
+            Module1.ot(control, true);
+            Module1.ov(control, true);
+            wrapper.SetScriptSenseEnabled(true);
+            if (args.Length > 0)
+            {
+                wrapper.SetDomText(NamespaceHelper.GetDomText("*.ebn", args[0], true));
+            }
+
+            ToolStripMenuItem edit = new ToolStripMenuItem("&Edit");
+            edit.DropDownItems.Add("Cu&t", null, (s, e) => Module1.qw(control));
+            edit.DropDownItems.Add("&Copy", null, (s, e) => Module1.qu(control));
+            edit.DropDownItems.Add("&Paste", null, (s, e) => Module1.qv(control));
+            edit.DropDownItems.Add("&Undo", null, (s, e) => Module1.rc(control));
+            edit.DropDownItems.Add("&Redo", null, (s, e) => Module1.rd(control));
+            edit.DropDownOpening += (s, e) =>
+            {
+                edit.DropDownItems[0].Enabled = Module1.qz(control);
+                edit.DropDownItems[1].Enabled = Module1.qx(control);
+                edit.DropDownItems[2].Enabled = Module1.qy(control);
+                edit.DropDownItems[3].Enabled = Module1.re(control);
+                edit.DropDownItems[4].Enabled = Module1.rf(control);
+            };
+            ToolStripMenuItem search = new ToolStripMenuItem("&Search");
+            search.DropDownItems.Add("&Find...", null, (s, e) => Module1.rh(control, 0));
+            search.DropDownItems.Add("&Replace...", null, (s, e) => Module1.rh(control, 1));
+            search.DropDownItems.Add("&Mark...", null, (s, e) => Module1.rh(control, 2));
+            search.DropDownItems.Add("C&lear Marks", null, (s, e) => Module1.rk(control));
+            search.DropDownItems.Add("&Go To...", null, (s, e) => Module1.rg(control));
+            search.DropDownItems.Add("Toggle &Bookmark", null, (s, e) => Module1.rj(control));
+            menu.Items.Add(edit);
+            menu.Items.Add(search);
+
+            // The control raises its requests as flags; the container polls them. With one
+            // document there is no next one to search in.
+            Timer poll = new Timer { Interval = 200 };
+            poll.Tick += (s, e) =>
+            {
+                if (Module1.rb(control))
+                {
+                    Module1.qs(control);
+                }
+                Module1.ra(control);
+            };
+            poll.Start();
+            form.FormClosed += (s, e) => Module1.rq(control);
+            Application.Run(form);
+        }
+    }
+}

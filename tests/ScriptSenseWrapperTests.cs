@@ -1,0 +1,238 @@
+using System;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using Microsoft.VisualC.MFC;
+using ScriptSenseControl;
+using ScriptSenseControlService;
+using Xunit;
+using Zallelor.Framework.FindReplaceBox;
+using static Tests.FindReplaceDialogTests;
+using Wrapper = ScriptSenseWrapper.CScriptSenseWrapperCtrl;
+
+namespace Tests
+{
+    /// <summary>
+    /// The control as a container uses it: made by the start in a window, then driven through
+    /// Module1's functions and the managed class's methods.
+    /// </summary>
+    public unsafe class ScriptSenseWrapperTests : IDisposable
+    {
+        private readonly Form _container = new Form();
+        private readonly CScriptSenseWrapperCtrl* _control;
+        private readonly Wrapper _wrapper;
+
+        public ScriptSenseWrapperTests()
+        {
+            ResetState();
+            _container.Show();
+            _control = Module1.CreateControl(_container.Handle, 400, 300);
+            _wrapper = new Wrapper(_control);
+        }
+
+        public void Dispose()
+        {
+            Application.OpenForms.OfType<FindReplaceDialog>().ToList().ForEach(Release);
+            _container.Dispose();
+        }
+
+        private ScriptSenseEditor Editor
+        {
+            get { return Module1.oz((ai*)((byte*)_control + 468)); }
+        }
+
+        private GCHandle Slot(int offset)
+        {
+            return GCHandle.FromIntPtr(new IntPtr(*(int*)((byte*)_control + offset)));
+        }
+
+        [Fact]
+        public void CreateMakesTheWindowTheHostedEditorAndTheService()
+        {
+            IntPtr window = new IntPtr(*(int*)((byte*)_control + 32));
+            Assert.Same(_container, Control.FromHandle(window).Parent);
+            Assert.Same(Control.FromHandle(window), Editor.Parent);
+            Assert.IsType<InLineScriptSenseService>(Slot(552).Target);
+            Assert.Equal(300, Editor.Height);
+            Assert.Equal(400, Editor.Right);
+        }
+
+        [Fact]
+        public void SettingsReachTheOneEditorAndReadBack()
+        {
+            Module1.ot(_control, true);
+            Module1.ov(_control, true);
+            Assert.True(Module1.os(_control) && Module1.ou(_control));
+            Assert.True(Editor.SyntaxHighlightingEnabled && Editor.LineNumbersEnabled);
+            fixed (char* font = "Serif")
+            {
+                Module1.ox(_control, font);
+            }
+            Assert.NotEqual(System.Drawing.FontFamily.GenericMonospace.Name, ((RichTextBox)Editor).Font.Name);
+
+            _wrapper.SetText("Dim x");
+            _wrapper.SetIsModified(true);
+            _wrapper.SetReadOnly(true);
+            _wrapper.SetIsGlobal(true);
+            _wrapper.SetBroadcastExternalVariables(true);
+            _wrapper.SetAllDocumentsSearchEnabled(true);
+            _wrapper.SetScriptSenseEnabled(true);
+            _wrapper.SetDisableStatusBarUpdates(true);
+            _wrapper.SetDomText("Sub Dom()");
+            _wrapper.SetSpecialHeaderBlock("Const Head = 1");
+            _wrapper.SetCsvAttributes("A,B");
+            Assert.True(_wrapper.GetIsModified() && _wrapper.GetReadOnly() && _wrapper.GetIsGlobal() && _wrapper.GetBroadcastExternalVariables() && _wrapper.GetAllDocumentsSearchEnabled() && _wrapper.GetScriptSenseEnabled() && _wrapper.GetDisableStatusBarUpdates());
+            Assert.Equal("Dim x", Editor.Text);
+            Assert.Equal("Sub Dom()", Editor.DomText);
+            Assert.Equal("Const Head = 1", Editor.SpecialHeaderBlock);
+            Assert.Equal("A,B", ScriptSenseEditor.CsvAttributes);
+            Editor.Focus();
+            Assert.Equal(Editor.Focused, _wrapper.GetFocused());
+            _wrapper.SetDisableStatusBarUpdates(false);
+        }
+
+        [Fact]
+        public void BeforeTheEditorExistsGettersAnswerFalseAndSettersAreDropped()
+        {
+            CScriptSenseWrapperCtrl* bare = Module1.qi((CScriptSenseWrapperCtrl*)Module1.@new(572));
+            Wrapper wrapper = new Wrapper(bare);
+            Module1.ot(bare, true);
+            wrapper.SetReadOnly(true);
+            wrapper.SetText("x");
+            Assert.False(Module1.os(bare) || Module1.qx(bare) || Module1.ra(bare) || Module1.rh(bare, 0));
+            Assert.False(wrapper.GetReadOnly() || wrapper.GetIsModified() || wrapper.GetFocused());
+            Module1.qu(bare);
+            Module1.rq(bare);
+        }
+
+        [Fact]
+        public void CommandsReachTheEditor()
+        {
+            _wrapper.SetText("Sub Greet()\nEnd Sub\nGreet\n");
+            Editor.Select(0, 3);
+            Assert.True(Module1.qx(_control) && Module1.qz(_control));
+            Module1.qu(_control);
+            Module1.qw(_control);
+            Assert.True(Module1.qy(_control));
+            Module1.qv(_control);
+            Assert.Equal("Sub Greet()\nEnd Sub\nGreet\n", Editor.Text);
+            Editor.Select(Editor.TextLength, 0);
+            Editor.SelectedText = "x";
+            Assert.True(Module1.re(_control));
+            Module1.rc(_control);
+            Assert.Equal("Sub Greet()\nEnd Sub\nGreet\n", Editor.Text);
+            Assert.True(Module1.rf(_control));
+            Module1.rd(_control);
+
+            Module1.qr(_control, 2);
+            Assert.Equal(12, Editor.SelectionStart);
+            Answer(f => { f.Controls.OfType<TextBox>().Single().Text = "3"; ((Button)f.AcceptButton).PerformClick(); }, () => Module1.rg(_control));
+            Assert.Equal(20, Editor.SelectionStart);
+            Press(Editor, Keys.F12);
+            Assert.True(Module1.rb(_control));
+            Assert.False(Module1.rb(_control));
+            Module1.qs(_control);
+            Assert.Equal(4, Editor.SelectionStart);
+            Module1.rj(_control);
+
+            Assert.True(Module1.rh(_control, (int)FindReplaceAction.Mark));
+            Assert.False(Module1.rh(_control, 42));
+            FindReplaceDialog dialog = Application.OpenForms.OfType<FindReplaceDialog>().Single();
+            Get<DevExpress.XtraEditors.MRUEdit>(dialog, "mruSearch").Text = "Greet";
+            Get<Button>(dialog, "btnAll").PerformClick();
+            Editor.Select(4, 5);
+            Assert.True(Editor.SelectionFont.Underline);
+            Module1.rk(_control);
+            Assert.False(Editor.SelectionFont.Underline);
+            Editor.IsFindInNextRequested = true;
+            Assert.True(Module1.ra(_control));
+            Assert.False(Module1.ra(_control));
+            Module1.ri(_control);
+            Assert.False(dialog.Visible);
+
+            int invalidated = 0;
+            Editor.Invalidated += (s, e) => invalidated++;
+            Module1.rl(_control);
+            Module1.rn(_control, 1, null, 0);
+            Module1.qm(_control, null, null, null);
+            Assert.Equal(2, invalidated);
+            Module1.qm(_control, (CDC*)Module1.@new(8), null, null);
+            Assert.Equal(3, invalidated);
+        }
+
+        [Fact]
+        public void OnDestroyRemovesTheServiceAndTheWindowAndLaterCallsDoNothing()
+        {
+            ScriptSenseEditor editor = Editor;
+            editor.ScriptSenseEnabled = true;
+            editor.Text = "Dim Gamma\nG";
+            Module1.rq(_control);
+            Assert.Null(Slot(552).Target);
+            Assert.False(editor.IsHandleCreated);
+            Assert.Null(Editor);
+            Press(editor, Keys.Control | Keys.Space);
+            Assert.Empty(editor.Controls.OfType<ListBox>());
+
+            Module1.ot(_control, true);
+            _wrapper.SetText("later");
+            Assert.False(Module1.os(_control) || _wrapper.GetReadOnly());
+            Assert.Equal("Dim Gamma\nG", editor.Text);
+
+            Module1.rs((ah*)((byte*)_control + 552));
+            Assert.Equal(0, *(int*)((byte*)_control + 552));
+            Assert.Throws<InvalidOperationException>(() => Module1.rs((ah*)((byte*)_control + 552)));
+            int* slot = (int*)Module1.@new(8);
+            foreach (Action free in new Action[] { () => Module1.rr((an*)slot), () => Module1.FreeHandle((q*)slot), () => Module1.pn((CControlCreationInfoEx*)(slot - 1)) })
+            {
+                *slot = GCHandle.ToIntPtr(GCHandle.Alloc(new object())).ToInt32();
+                free();
+                Assert.Equal(0, *slot);
+            }
+        }
+
+        [Fact]
+        public void ModuleAndRegistrationCalls()
+        {
+            CScriptSenseWrapperApp* app = (CScriptSenseWrapperApp*)Module1.@new(160);
+            *(int*)((byte*)Module1.AfxGetModuleState() + 152) = 7;
+            Assert.Equal(1, Module1.ph(app));
+            Assert.Equal(0, *(int*)((byte*)Module1.AfxGetModuleState() + 152));
+            Assert.Equal(0, Module1.pi(app));
+
+            var factory = (CScriptSenseWrapperPropPage.CScriptSenseWrapperPropPageFactory*)Module1.@new(56);
+            Guid clsid = Guid.NewGuid();
+            *(Guid*)((byte*)factory + 40) = clsid;
+            Assert.Equal(0, Module1.IsRegistered((COleObjectFactory*)factory));
+            Module1.InitializePropPageFactory(factory);
+            Assert.Equal(1, Module1.IsRegistered((COleObjectFactory*)factory));
+            Assert.Equal(1, Module1.UpdatePropPageRegistry(factory, 1));
+            Assert.Contains(clsid, Module1.RegisteredClasses);
+            Assert.Equal(1, Module1.UpdatePropPageRegistry(factory, 0));
+            Assert.DoesNotContain(clsid, Module1.RegisteredClasses);
+
+            Control window = Control.FromHandle(new IntPtr(*(int*)((byte*)_control + 32)));
+            Module1.DisableControlWindow((CWnd*)_control);
+            Assert.False(window.Enabled);
+            Module1.EnableControlWindow((CWnd*)_control);
+            Assert.True(window.Enabled);
+
+            var map = (msclr.delegate_map.@internal.n*)Module1.@new(8);
+            *(int*)((byte*)map + 4) = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToInt32();
+            var proxy = Module1.GetDelegateProxy(map, _control);
+            Assert.True(proxy.Target == _control);
+            Assert.Same(proxy, Module1.GetDelegateProxy(map, null));
+
+            Assert.Equal(131473u, Module1.qg(_control));
+            CDialog* dialog = (CDialog*)Module1.@new(16);
+            Module1.ConstructDialog(dialog, 70105u, (CWnd*)_control);
+            Assert.Equal(70105 & 0xFFFF, ((IntPtr*)dialog)[0].ToInt32());
+            Assert.True(((IntPtr*)dialog)[1] == (IntPtr)_control);
+        }
+
+        [Fact]
+        public void Win32WindowGivesItsHandleAsADialogOwner()
+        {
+            Assert.Equal(_container.Handle, new CWin32Window((HWND__*)_container.Handle).Handle);
+        }
+    }
+}
