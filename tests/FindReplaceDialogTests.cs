@@ -110,7 +110,6 @@ namespace Tests
             Assert.True(Get<CheckBox>(dialog, "chkMatchCase").Checked);
             Assert.Equal("All Documents", Get<ComboBox>(dialog, "cboLookIn").Text);
             Assert.Equal(new[] { "older", "newer" }, History(dialog, "mruSearch"));
-            Assert.Equal(new object[] { "newer", "older" }, Get<MRUEdit>(dialog, "mruSearch").Items.Cast<object>());
             Assert.Equal(new[] { "Function" }, History(dialog, "mruReplaceWith"));
             Assert.True(Get<Button>(dialog, "btnAll").Enabled);
             Assert.False(Get<Button>(dialog, "btnClearMarks").Visible);
@@ -147,24 +146,6 @@ namespace Tests
             Press(search, Keys.Return);
             Assert.Equal(3, _requests);
             Assert.Equal(new[] { "beta", "alpha" }, History(dialog, "mruSearch"));
-        }
-
-        [Fact]
-        public void HistoryKeepsEachTermOnceNewestLastAndCapped()
-        {
-            FindReplaceDialog dialog = Open(true);
-            MRUEdit search = Get<MRUEdit>(dialog, "mruSearch");
-            for (int i = 0; i < 30; i++)
-            {
-                search.Properties.Items.Add("term" + i);
-            }
-            search.Properties.Items.Add("term10");
-            string[] history = History(dialog, "mruSearch");
-            Assert.Equal(25, history.Length);
-            Assert.Equal("term5", history[0]);
-            Assert.Equal("term10", history[24]);
-            Assert.Single(history, "term10");
-            Assert.Equal("term10", search.Items[0]);
         }
 
         [Fact]

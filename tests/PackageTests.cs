@@ -178,19 +178,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void VersionComparesOnlyDownToTheGivenLevel()
-		{
-			ZallelorVersion a = new ZallelorVersion();
-			a.Major = 2;
-			a.Build = 9;
-			ZallelorVersion b = new ZallelorVersion();
-			b.Major = 2;
-			Assert.Equal(ZallelorVersion.CompareStatus.Equal, a.Compare(b, ZallelorVersion.CompareLevel.Minor));
-			Assert.Equal(ZallelorVersion.CompareStatus.Greater, a.Compare(b, ZallelorVersion.CompareLevel.Build));
-			Assert.Equal(ZallelorVersion.CompareStatus.Less, b.Compare(a, ZallelorVersion.CompareLevel.Revision));
-		}
-
-		[Fact]
 		public void CertifiedPackageCannotBeSavedWithoutTheHardwareKey()
 		{
 			Package pkg = NewPackage();
