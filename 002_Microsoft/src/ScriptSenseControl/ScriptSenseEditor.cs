@@ -197,13 +197,14 @@ namespace ScriptSenseControl
             base.OnKeyDown(e);
             if (e.KeyCode == Keys.F12)
             {
+                string text = Text;
                 int start = WordStart(SelectionStart);
                 int end = SelectionStart;
-                while (end < TextLength && IsWordChar(Text[end]))
+                while (end < text.Length && IsWordChar(text[end]))
                 {
                     end++;
                 }
-                _requestedDefinition = Text.Substring(start, end - start);
+                _requestedDefinition = text.Substring(start, end - start);
                 IsGoToDefinitionRequested = _requestedDefinition.Length > 0;
                 e.Handled = true;
             }
@@ -214,7 +215,8 @@ namespace ScriptSenseControl
         /// </summary>
         internal int WordStart(int position)
         {
-            while (position > 0 && IsWordChar(Text[position - 1]))
+            string text = Text;
+            while (position > 0 && IsWordChar(text[position - 1]))
             {
                 position--;
             }
