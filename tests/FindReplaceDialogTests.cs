@@ -263,7 +263,8 @@ namespace Tests
             {
                 Get<MRUEdit>(dialog, "mruSearch").Properties.Items.Add(term);
             }
-            Get<MRUEdit>(dialog, "mruReplaceWith").Properties.Items.Add("uno");
+            Get<MRUEdit>(dialog, "mruReplaceWith").Text = "uno";
+            Press(Get<MRUEdit>(dialog, "mruReplaceWith"), Keys.Return);
             dialog.Location = new System.Drawing.Point(120, 90);
             Application.DoEvents();
             dialog.Close();
@@ -283,6 +284,20 @@ namespace Tests
             Press(Get<MRUEdit>(dialog, "mruReplaceWith"), Keys.Escape);
             Assert.False(dialog.Visible);
             Assert.Equal(new[] { "one", "two", "three" }, History(Open(true), "mruSearch"));
+        }
+
+        [Fact]
+        public void AnApplicationRequestedCloseSavesHistoriesClosesAndStopsFollowingTheState()
+        {
+            FindReplaceDialog dialog = Open(true);
+            MRUEdit search = Get<MRUEdit>(dialog, "mruSearch");
+            search.Properties.Items.Add("kept");
+            dialog.AppRequestClose = true;
+            dialog.Close();
+            Assert.True(dialog.IsDisposed);
+            Assert.Equal(new object[] { "kept" }, FindReplaceState.SearchTerms.ToArray());
+            FindReplaceState.SearchText = "later";
+            Assert.Equal("", search.Text);
         }
 
         [Fact]

@@ -139,6 +139,8 @@ namespace Tests
             Click(Get<CheckBox>(dialog, "chkMatchCase"));
             Get<Button>(dialog, "btnAll").PerformClick();
             Assert.Equal(Script.Replace("count", "total").Replace("Count", "total"), _editor.Text);
+            Assert.Equal(_editor.Text.LastIndexOf("total") + 5, _editor.SelectionStart);
+            Assert.Equal(0, _editor.SelectionLength);
 
             Click(Get<CheckBox>(dialog, "chkUseSpecialSearch"));
             Get<MRUEdit>(dialog, "mruSearch").Text = @"(\w+) As (\w+)";
@@ -185,8 +187,12 @@ namespace Tests
             Get<MRUEdit>(dialog, "mruReplaceWith").Text = "X";
             Get<Button>(dialog, "btnAll").PerformClick();
             Assert.Equal("ab X X ab", _editor.Text);
-
+            Assert.Equal(3, _editor.SelectionLength);
+            _editor.Select(2, 0);
             Get<RadioButton>(dialog, "rbnFind").PerformClick();
+            Next(dialog);
+            Assert.Equal(7, _editor.SelectionStart);
+
             Get<ComboBox>(dialog, "cboLookIn").SelectedIndex = 2;
             _editor.Select(0, 0);
             Next(dialog);

@@ -129,11 +129,14 @@ namespace Zallelor.Framework.FindReplaceBox
                 FindReplaceState.ReplaceTerms.Enqueue(item.ToString());
             }
             
-            // Cancelling the close and hiding keeps this instance alive for reuse. The history
-            // lists are copied into the shared state first, so that LoadMrus can restore them the
-            // next time Initialize runs.
-            e.Cancel = true;
-            this.Hide();
+            // Unless the application asks for a real close (AppRequestClose), cancelling the close
+            // and hiding keeps this instance alive for reuse. The history lists are copied into the
+            // shared state first, so that LoadMrus can restore them the next time Initialize runs.
+            if (!this.AppRequestClose)
+            {
+                e.Cancel = true;
+                this.Hide();
+            }
         }
 
         private void OnFindReplaceDialog_FormClosed(object sender, FormClosedEventArgs e)

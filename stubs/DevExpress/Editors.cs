@@ -12,8 +12,8 @@ using DevExpress.XtraEditors.Repository;
 namespace DevExpress.XtraEditors
 {
     /// <summary>
-    /// An editable drop-down that remembers the terms added to Properties.Items; the drop-down
-    /// lists them newest first.
+    /// An editable drop-down that remembers the terms added to Properties.Items, and its own text
+    /// when that is validated (Return, or leaving the box); the drop-down lists them newest first.
     /// </summary>
     public class MRUEdit : ComboBox
     {
@@ -28,6 +28,29 @@ namespace DevExpress.XtraEditors
         {
             get { return Text; }
             set { Text = value == null ? "" : value.ToString(); }
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Return)
+            {
+                Remember();
+            }
+            base.OnKeyDown(e);
+        }
+
+        protected override void OnValidated(System.EventArgs e)
+        {
+            Remember();
+            base.OnValidated(e);
+        }
+
+        private void Remember()
+        {
+            if (Text.Length > 0)
+            {
+                Properties.Items.Add(Text);
+            }
         }
 
         internal void ShowHistory()

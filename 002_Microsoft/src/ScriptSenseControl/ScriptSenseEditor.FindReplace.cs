@@ -20,6 +20,8 @@ namespace ScriptSenseControl
         private Regex _markPattern;
         private int _scopeStart;
         private int _scopeLength = -1;
+        private int _leftStart;
+        private int _leftLength;
 
         /// <summary>
         /// Shows this editor's dialog for the action; false for a value FindReplaceAction does
@@ -81,12 +83,13 @@ namespace ScriptSenseControl
             FindReplaceLookIn lookIn = FindReplaceState.LookIn;
             if (lookIn == FindReplaceLookIn.CurrentSelection)
             {
-                // The selection that a search starts from stays its scope while the matches found
-                // in it are selected one by one.
-                if (_scopeLength < 0 || SelectionStart < _scopeStart || SelectionStart + SelectionLength > _scopeStart + _scopeLength || _scopeStart + _scopeLength > TextLength)
+                // The selection that a search starts from (the whole text when nothing is selected)
+                // stays its scope while the matches found in it are selected one by one, that is
+                // while the selection is the one the last search left.
+                if (_scopeLength < 0 || SelectionStart != _leftStart || SelectionLength != _leftLength || _scopeStart + _scopeLength > TextLength)
                 {
-                    _scopeStart = SelectionStart;
-                    _scopeLength = SelectionLength;
+                    _scopeStart = SelectionLength > 0 ? SelectionStart : 0;
+                    _scopeLength = SelectionLength > 0 ? SelectionLength : TextLength;
                 }
                 start = _scopeStart;
                 end = _scopeStart + _scopeLength;
@@ -118,6 +121,8 @@ namespace ScriptSenseControl
             if (lookIn == FindReplaceLookIn.CurrentSelection)
             {
                 _scopeLength += TextLength - lengthBefore;
+                _leftStart = SelectionStart;
+                _leftLength = SelectionLength;
             }
 
             if (lookIn == FindReplaceLookIn.AllDocuments && (processAll || !found))
@@ -185,6 +190,8 @@ namespace ScriptSenseControl
         private bool ReplaceAll(Regex pattern, int start, int end)
         {
             int count = 0;
+            int growth = 0;
+            int lastEnd = 0;
             string replaced = pattern.Replace(Text.Substring(start, end - start), m =>
             {
                 if (m.Length == 0)
@@ -192,13 +199,25 @@ namespace ScriptSenseControl
                     return m.Value;
                 }
                 count++;
-                return Replacement(m);
+                string replacement = Replacement(m);
+                lastEnd = m.Index + growth + replacement.Length;
+                growth += replacement.Length - m.Length;
+                return replacement;
             });
             if (count > 0)
             {
                 Select(start, end - start);
                 SelectedText = replaced;
-                Select(start, replaced.Length);
+                // The replaced selection stays the scope of the next search; elsewhere the caret
+                // goes after the last replacement.
+                if (FindReplaceState.LookIn == FindReplaceLookIn.CurrentSelection)
+                {
+                    Select(start, replaced.Length);
+                }
+                else
+                {
+                    Select(start + lastEnd, 0);
+                }
             }
             return count > 0;
         }

@@ -34,6 +34,7 @@ namespace ScriptSenseControl
         public ScriptSenseEditor()
         {
             AcceptsTab = true;
+            HideSelection = false;
             WordWrap = false;
             base.Font = new System.Drawing.Font(FontFamily.GenericMonospace, 10);
             _margin = new LineNumberMargin(this);
@@ -189,6 +190,12 @@ namespace ScriptSenseControl
 
         public void NativeDestroyWindow()
         {
+            if (_findReplaceDialog != null)
+            {
+                _findReplaceDialog.AppRequestClose = true;
+                _findReplaceDialog.Close();
+                _findReplaceDialog = null;
+            }
             DestroyHandle();
         }
 
