@@ -190,8 +190,7 @@ namespace ScriptSenseControl
         private bool ReplaceAll(Regex pattern, int start, int end)
         {
             int count = 0;
-            int growth = 0;
-            int lastEnd = 0;
+            int tail = 0;
             string replaced = pattern.Replace(Text.Substring(start, end - start), m =>
             {
                 if (m.Length == 0)
@@ -199,10 +198,8 @@ namespace ScriptSenseControl
                     return m.Value;
                 }
                 count++;
-                string replacement = Replacement(m);
-                lastEnd = m.Index + growth + replacement.Length;
-                growth += replacement.Length - m.Length;
-                return replacement;
+                tail = end - start - m.Index - m.Length;
+                return Replacement(m);
             });
             if (count > 0)
             {
@@ -216,7 +213,7 @@ namespace ScriptSenseControl
                 }
                 else
                 {
-                    Select(start + lastEnd, 0);
+                    Select(start + replaced.Length - tail, 0);
                 }
             }
             return count > 0;
