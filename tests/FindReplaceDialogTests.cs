@@ -50,9 +50,10 @@ namespace Tests
         /// <summary>
         /// A final close (as at shutdown) unhooks the dialog from the shared state.
         /// </summary>
-        internal static void Release(Form dialog)
+        internal static void Release(FindReplaceDialog dialog)
         {
-            typeof(Form).GetMethod("OnFormClosed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { new FormClosedEventArgs(CloseReason.ApplicationExitCall) });
+            dialog.AppRequestClose = true;
+            dialog.Close();
             dialog.Dispose();
         }
 
