@@ -294,6 +294,7 @@ namespace Zallelor.Framework.FindReplaceBox
             {
                 components.Dispose();
             }
+            FindReplaceState.FindReplaceStateChanged -= this.OnFindReplaceState_FindReplaceStateChanged;
             base.Dispose(disposing);
         }
 
@@ -376,8 +377,8 @@ namespace Zallelor.Framework.FindReplaceBox
             this.mruReplaceWith.Text = FindReplaceState.ReplaceText;
             this.chkMatchCase.Checked = FindReplaceState.MatchCase;
             this.chkUseSpecialSearch.Checked = FindReplaceState.UseSpecialSearch;
-            this.cboSpecialSearch.Enabled = FindReplaceState.UseSpecialSearch;
-            this.chkMatchCase.Enabled = !FindReplaceState.UseSpecialSearch;
+            this.cboSpecialSearch.Enabled = FindReplaceState.UseSpecialSearch && FindReplaceState.FindReplaceAction != FindReplaceAction.None;
+            this.chkMatchCase.Enabled = !FindReplaceState.UseSpecialSearch && FindReplaceState.FindReplaceAction != FindReplaceAction.None;
 
             // The casts assume the enum values follow the combo item order (Current Selection,
             // Current Document, All Documents; Regular expressions, Wildcards). An out-of-range
@@ -391,9 +392,9 @@ namespace Zallelor.Framework.FindReplaceBox
             {
             }
 
-            // This runs after the switch, so for every action other than Find it re-enables btnAll
-            // even though the reset above already did.
-            this.btnAll.Enabled = FindReplaceState.FindReplaceAction != FindReplaceAction.Find;
+            // This runs after the switch, so like the two lines above it keeps btnAll off for None;
+            // btnAll also stays off for Find.
+            this.btnAll.Enabled = FindReplaceState.FindReplaceAction != FindReplaceAction.Find && FindReplaceState.FindReplaceAction != FindReplaceAction.None;
             this.btnClearMarks.Visible = rbnMark.Checked;
 
             this.UpdateNextButtonImage();
