@@ -247,7 +247,7 @@ namespace Tests
 			Package pkg = new Package();
 			pkg.Filename = Path.Combine(folder, "Eyes.epk");
 			pkg.Header.IconFilename = "icon.ico";
-			Assert.Equal(32, pkg.Header.IconSmall.Width);
+			Assert.Equal(16, pkg.Header.IconSmall.Width);
 			Assert.NotNull(pkg.Header.IconNormal);
 			pkg.Header.IconFilename = "icon.bmp";
 			Assert.NotNull(pkg.Header.IconNormal);

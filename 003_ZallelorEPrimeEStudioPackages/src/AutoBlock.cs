@@ -29,6 +29,14 @@ namespace Zallelor.EPrime.EStudio.Packages
 			return str1;
 		}
 
+		/// <summary>
+		/// The keyword must end the line or be followed by a character that cannot go on a name.
+		/// </summary>
+		private bool StartsWithKeyword(string line, string keyword)
+		{
+			return line.StartsWith(keyword, true, null) && (line.Length == keyword.Length || !(char.IsLetterOrDigit(line[keyword.Length]) || line[keyword.Length] == '_'));
+		}
+
 		private bool IsDefine(string line)
 		{
 			if (line.Length > 0)
@@ -68,10 +76,9 @@ namespace Zallelor.EPrime.EStudio.Packages
 
 				foreach (string str in array)
 				{
-					// Prefix matching is case-insensitive, so "Do" also catches "DoEvents", which
-					// is excluded here; other words sharing a prefix, such as "Format" for "For",
-					// still count as block starts.
-					if (line.StartsWith(str, true, null) && !line.StartsWith("DoEvents", true, null))
+					// Matching is case-insensitive and takes whole words only, so names sharing a
+					// prefix, such as "Format" for "For" or "DoEvents" for "Do", are no block starts.
+					if (StartsWithKeyword(line, str) && !line.StartsWith("DoEvents", true, null))
 					{
 						return true;
 					}
@@ -94,7 +101,7 @@ namespace Zallelor.EPrime.EStudio.Packages
 				
 				foreach (string str in array)
 				{
-					if (line.StartsWith(str, true, null))
+					if (StartsWithKeyword(line, str))
 					{
 						return true;
 					}
@@ -119,7 +126,7 @@ namespace Zallelor.EPrime.EStudio.Packages
 
 				foreach (string str in array)
 				{
-					if (line.StartsWith(str, true, null))
+					if (StartsWithKeyword(line, str))
 					{
 						return true;
 					}

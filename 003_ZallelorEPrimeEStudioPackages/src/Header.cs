@@ -185,9 +185,9 @@ namespace Zallelor.EPrime.EStudio.Packages
                         {
                             try
                             {
-                                // Both icon properties ask for 32x32, so IconSmall and IconNormal
-                                // get the same size from a multi-size icon file.
-                                _iconSmall = new Icon(candidate, new Size(32, 32));
+                                // IconSmall asks for 16x16 and IconNormal for 32x32, so each gets
+                                // its own size from a multi-size icon file.
+                                _iconSmall = new Icon(candidate, new Size(16, 16));
                             }
                             catch (System.ArgumentException)
                             {
@@ -202,8 +202,7 @@ namespace Zallelor.EPrime.EStudio.Packages
                                 // Try to load the image as an icon from the bitmap's icon handle
                                 try
                                 {
-                                    Bitmap temp = new Bitmap(candidate);
-                                    if (temp != null)
+                                    using (Bitmap temp = new Bitmap(candidate))
                                     {
                                         _iconSmall = Icon.FromHandle(temp.GetHicon());
                                     }
@@ -256,8 +255,7 @@ namespace Zallelor.EPrime.EStudio.Packages
                                 // Try to load the image as an icon from the bitmap's icon handle
                                 try
                                 {
-                                    Bitmap temp = new Bitmap(candidate);
-                                    if (temp != null)
+                                    using (Bitmap temp = new Bitmap(candidate))
                                     {
                                         _iconNormal = Icon.FromHandle(temp.GetHicon());
                                     }

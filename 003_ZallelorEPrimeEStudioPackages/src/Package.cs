@@ -501,8 +501,8 @@ namespace Zallelor.EPrime.EStudio.Packages
 				}
 
 				// The build number is bumped before serialization so the new value is written into
-				// the file. If encryption returns nothing, no file is written, but the bump and
-				// the cleared modified flag are kept.
+				// the file. If encryption returns nothing, no file is written and the save throws,
+				// so the modified flag stays set.
 				if (_header.IncrementBuildOnSave)
 				{
 					_header.Version.Build = _header.Version.Build + 1;
@@ -527,6 +527,8 @@ namespace Zallelor.EPrime.EStudio.Packages
 						w.Close();
 					}
 				}
+				else
+					throw new System.Runtime.Serialization.SerializationException("File can not be saved.");
 
 				SetModifiedFlag(false);
 			}
