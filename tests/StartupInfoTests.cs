@@ -73,6 +73,12 @@ namespace Tests {
             Assert.Equal(items, reader.ReadDictionary());
             File.Delete(path);
             Assert.False(reader.LoadStartupInfo(path));
+
+            var writer = new StartupInfoWriter();
+            var messages = new List<string>();
+            writer.MessageToUser += (s, e) => { if (e.IsError) messages.Add(e.Message); };
+            writer.WriteDictionary(items, Path.Combine(path, "StartupInfo.xml"));
+            Assert.Single(messages);
         }
 
         [Fact]

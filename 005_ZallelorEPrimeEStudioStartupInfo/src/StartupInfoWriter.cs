@@ -24,8 +24,7 @@ namespace Zallelor.EPrime.EStudio.StartupInfo.Data {
         }
         
         /// <summary>
-        /// Errors are swallowed, so the caller gets no sign of failure, and the old file may
-        /// already be deleted.
+        /// Errors are raised through MessageToUser; the old file may already be deleted.
         /// </summary>
         public void WriteDictionary(Dictionary<string,string> kvps, string startupInfoPath) {
             try {
@@ -37,7 +36,8 @@ namespace Zallelor.EPrime.EStudio.StartupInfo.Data {
                 using (var writer = XmlWriter.Create(startupInfoPath, writerSettings)) {
                     WriteDictionary(kvps,writer);
                 }
-            } catch (Exception) {
+            } catch (Exception exc) {
+                RaiseMessageToUser(exc.Message,true);
             }
         }
     }
