@@ -485,8 +485,8 @@ internal partial class Module1
 				((InLineScriptSenseService)serviceHandle.Target).RemoveSelf();
 			}
 			((ScriptSenseEditor)control).NativeDestroyWindow();
-			serviceHandle.Target = null;
 			IDisposable disposable = serviceHandle.Target as IDisposable;
+			serviceHandle.Target = null;
 			if (disposable != null)
 			{
 				disposable.Dispose();
