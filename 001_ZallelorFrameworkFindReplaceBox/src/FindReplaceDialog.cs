@@ -377,8 +377,10 @@ namespace Zallelor.Framework.FindReplaceBox
             this.mruReplaceWith.Text = FindReplaceState.ReplaceText;
             this.chkMatchCase.Checked = FindReplaceState.MatchCase;
             this.chkUseSpecialSearch.Checked = FindReplaceState.UseSpecialSearch;
-            this.cboSpecialSearch.Enabled = FindReplaceState.UseSpecialSearch && FindReplaceState.FindReplaceAction != FindReplaceAction.None;
-            this.chkMatchCase.Enabled = !FindReplaceState.UseSpecialSearch && FindReplaceState.FindReplaceAction != FindReplaceAction.None;
+            // These lines and btnAll below run after the switch, so they keep None's controls off.
+            bool actionChosen = FindReplaceState.FindReplaceAction != FindReplaceAction.None;
+            this.cboSpecialSearch.Enabled = actionChosen && FindReplaceState.UseSpecialSearch;
+            this.chkMatchCase.Enabled = actionChosen && !FindReplaceState.UseSpecialSearch;
 
             // The casts assume the enum values follow the combo item order (Current Selection,
             // Current Document, All Documents; Regular expressions, Wildcards). An out-of-range
@@ -392,9 +394,7 @@ namespace Zallelor.Framework.FindReplaceBox
             {
             }
 
-            // This runs after the switch, so like the two lines above it keeps btnAll off for None;
-            // btnAll also stays off for Find.
-            this.btnAll.Enabled = FindReplaceState.FindReplaceAction != FindReplaceAction.Find && FindReplaceState.FindReplaceAction != FindReplaceAction.None;
+            this.btnAll.Enabled = actionChosen && FindReplaceState.FindReplaceAction != FindReplaceAction.Find;
             this.btnClearMarks.Visible = rbnMark.Checked;
 
             this.UpdateNextButtonImage();
