@@ -38,7 +38,7 @@ namespace Tests
 
         private ScriptSenseEditor Editor
         {
-            get { return Module1.oz((ai*)((byte*)_control + 468)); }
+            get { return Module1.CWinFormsControl_GetControl((CWinFormsControl*)((byte*)_control + 468)); }
         }
 
         private GCHandle Slot(int offset)
@@ -60,13 +60,13 @@ namespace Tests
         [Fact]
         public void SettingsReachTheOneEditorAndReadBack()
         {
-            Module1.ot(_control, true);
-            Module1.ov(_control, true);
-            Assert.True(Module1.os(_control) && Module1.ou(_control));
+            Module1.SetSyntaxHighlightingEnabled(_control, true);
+            Module1.SetLineNumbersEnabled(_control, true);
+            Assert.True(Module1.GetSyntaxHighlightingEnabled(_control) && Module1.GetLineNumbersEnabled(_control));
             Assert.True(Editor.SyntaxHighlightingEnabled && Editor.LineNumbersEnabled);
             fixed (char* font = "Serif")
             {
-                Module1.ox(_control, font);
+                Module1.SetFont(_control, font);
             }
             Assert.NotEqual(System.Drawing.FontFamily.GenericMonospace.Name, ((RichTextBox)Editor).Font.Name);
 
@@ -94,15 +94,15 @@ namespace Tests
         [Fact]
         public void BeforeTheEditorExistsGettersAnswerFalseAndSettersAreDropped()
         {
-            CScriptSenseWrapperCtrl* bare = Module1.qi((CScriptSenseWrapperCtrl*)Module1.@new(572));
+            CScriptSenseWrapperCtrl* bare = Module1.ConstructControl((CScriptSenseWrapperCtrl*)Module1.@new(572));
             Wrapper wrapper = new Wrapper(bare);
-            Module1.ot(bare, true);
+            Module1.SetSyntaxHighlightingEnabled(bare, true);
             wrapper.SetReadOnly(true);
             wrapper.SetText("x");
-            Assert.False(Module1.os(bare) || Module1.qx(bare) || Module1.ra(bare) || Module1.rh(bare, 0));
+            Assert.False(Module1.GetSyntaxHighlightingEnabled(bare) || Module1.CanCopy(bare) || Module1.IsFindInNextRequested(bare) || Module1.ShowFindReplaceDlg(bare, 0));
             Assert.False(wrapper.GetReadOnly() || wrapper.GetIsModified() || wrapper.GetFocused());
-            Module1.qu(bare);
-            Module1.rq(bare);
+            Module1.Copy(bare);
+            Module1.OnDestroy(bare);
         }
 
         [Fact]
@@ -110,53 +110,53 @@ namespace Tests
         {
             _wrapper.SetText("Sub Greet()\nEnd Sub\nGreet\n");
             Editor.Select(0, 3);
-            Assert.True(Module1.qx(_control) && Module1.qz(_control));
-            Module1.qu(_control);
-            Module1.qw(_control);
-            Assert.True(Module1.qy(_control));
-            Module1.qv(_control);
+            Assert.True(Module1.CanCopy(_control) && Module1.CanCut(_control));
+            Module1.Copy(_control);
+            Module1.Cut(_control);
+            Assert.True(Module1.CanPaste(_control));
+            Module1.Paste(_control);
             Assert.Equal("Sub Greet()\nEnd Sub\nGreet\n", Editor.Text);
             Editor.Select(Editor.TextLength, 0);
             Editor.SelectedText = "x";
-            Assert.True(Module1.re(_control));
-            Module1.rc(_control);
+            Assert.True(Module1.CanUndo(_control));
+            Module1.Undo(_control);
             Assert.Equal("Sub Greet()\nEnd Sub\nGreet\n", Editor.Text);
-            Assert.True(Module1.rf(_control));
-            Module1.rd(_control);
+            Assert.True(Module1.CanRedo(_control));
+            Module1.Redo(_control);
 
-            Module1.qr(_control, 2);
+            Module1.HighlightLineAsError(_control, 2);
             Assert.Equal(12, Editor.SelectionStart);
-            Answer(f => { f.Controls.OfType<TextBox>().Single().Text = "3"; ((Button)f.AcceptButton).PerformClick(); }, () => Module1.rg(_control));
+            Answer(f => { f.Controls.OfType<TextBox>().Single().Text = "3"; ((Button)f.AcceptButton).PerformClick(); }, () => Module1.ShowGoToDlg(_control));
             Assert.Equal(20, Editor.SelectionStart);
             Press(Editor, Keys.F12);
-            Assert.True(Module1.rb(_control));
-            Assert.False(Module1.rb(_control));
-            Module1.qs(_control);
+            Assert.True(Module1.IsGoToDefinitionRequested(_control));
+            Assert.False(Module1.IsGoToDefinitionRequested(_control));
+            Module1.GoToRequestedDefinition(_control);
             Assert.Equal(4, Editor.SelectionStart);
-            Module1.rj(_control);
+            Module1.ToggleBookmark(_control);
 
-            Assert.True(Module1.rh(_control, (int)FindReplaceAction.Mark));
-            Assert.False(Module1.rh(_control, 42));
+            Assert.True(Module1.ShowFindReplaceDlg(_control, (int)FindReplaceAction.Mark));
+            Assert.False(Module1.ShowFindReplaceDlg(_control, 42));
             FindReplaceDialog dialog = Application.OpenForms.OfType<FindReplaceDialog>().Single();
             Get<DevExpress.XtraEditors.MRUEdit>(dialog, "mruSearch").Text = "Greet";
             Get<Button>(dialog, "btnAll").PerformClick();
             Editor.Select(4, 5);
             Assert.True(Editor.SelectionFont.Underline);
-            Module1.rk(_control);
+            Module1.ClearMarks(_control);
             Assert.False(Editor.SelectionFont.Underline);
             Editor.IsFindInNextRequested = true;
-            Assert.True(Module1.ra(_control));
-            Assert.False(Module1.ra(_control));
-            Module1.ri(_control);
+            Assert.True(Module1.IsFindInNextRequested(_control));
+            Assert.False(Module1.IsFindInNextRequested(_control));
+            Module1.CloseFindReplaceDlgAndResetState(_control);
             Assert.False(dialog.Visible);
 
             int invalidated = 0;
             Editor.Invalidated += (s, e) => invalidated++;
-            Module1.rl(_control);
-            Module1.rn(_control, 1, null, 0);
-            Module1.qm(_control, null, null, null);
+            Module1.Refresh(_control);
+            Module1.OnActivate(_control, 1, null, 0);
+            Module1.OnDraw(_control, null, null, null);
             Assert.Equal(2, invalidated);
-            Module1.qm(_control, (CDC*)Module1.@new(8), null, null);
+            Module1.OnDraw(_control, (CDC*)Module1.@new(8), null, null);
             Assert.Equal(3, invalidated);
         }
 
@@ -166,23 +166,23 @@ namespace Tests
             ScriptSenseEditor editor = Editor;
             editor.ScriptSenseEnabled = true;
             editor.Text = "Dim Gamma\nG";
-            Module1.rq(_control);
+            Module1.OnDestroy(_control);
             Assert.Null(Slot(552).Target);
             Assert.False(editor.IsHandleCreated);
             Assert.Null(Editor);
             Press(editor, Keys.Control | Keys.Space);
             Assert.Empty(editor.Controls.OfType<ListBox>());
 
-            Module1.ot(_control, true);
+            Module1.SetSyntaxHighlightingEnabled(_control, true);
             _wrapper.SetText("later");
-            Assert.False(Module1.os(_control) || _wrapper.GetReadOnly());
+            Assert.False(Module1.GetSyntaxHighlightingEnabled(_control) || _wrapper.GetReadOnly());
             Assert.Equal("Dim Gamma\nG", editor.Text);
 
-            Module1.rs((ah*)((byte*)_control + 552));
+            Module1.FreeHandle((ah*)((byte*)_control + 552));
             Assert.Equal(0, *(int*)((byte*)_control + 552));
-            Assert.Throws<InvalidOperationException>(() => Module1.rs((ah*)((byte*)_control + 552)));
+            Assert.Throws<InvalidOperationException>(() => Module1.FreeHandle((ah*)((byte*)_control + 552)));
             int* slot = (int*)Module1.@new(8);
-            foreach (Action free in new Action[] { () => Module1.rr((an*)slot), () => Module1.FreeHandle((q*)slot), () => Module1.pn((CControlCreationInfoEx*)(slot - 1)) })
+            foreach (Action free in new Action[] { () => Module1.FreeHandle((an*)slot), () => Module1.FreeHandle((q*)slot), () => Module1.CControlCreationInfoEx_Destruct((CControlCreationInfoEx*)(slot - 1)) })
             {
                 *slot = GCHandle.ToIntPtr(GCHandle.Alloc(new object())).ToInt32();
                 free();
@@ -195,9 +195,9 @@ namespace Tests
         {
             CScriptSenseWrapperApp* app = (CScriptSenseWrapperApp*)Module1.@new(160);
             *(int*)((byte*)Module1.AfxGetModuleState() + 152) = 7;
-            Assert.Equal(1, Module1.ph(app));
+            Assert.Equal(1, Module1.InitInstance(app));
             Assert.Equal(0, *(int*)((byte*)Module1.AfxGetModuleState() + 152));
-            Assert.Equal(0, Module1.pi(app));
+            Assert.Equal(0, Module1.ExitInstance(app));
 
             var factory = (CScriptSenseWrapperPropPage.CScriptSenseWrapperPropPageFactory*)Module1.@new(56);
             Guid clsid = Guid.NewGuid();
@@ -216,13 +216,13 @@ namespace Tests
             Module1.EnableControlWindow((CWnd*)_control);
             Assert.True(window.Enabled);
 
-            var map = (msclr.delegate_map.@internal.n*)Module1.@new(8);
+            var map = (msclr.delegate_map.@internal.delegate_proxy_factory*)Module1.@new(8);
             *(int*)((byte*)map + 4) = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToInt32();
             var proxy = Module1.GetDelegateProxy(map, _control);
             Assert.True(proxy.Target == _control);
             Assert.Same(proxy, Module1.GetDelegateProxy(map, null));
 
-            Assert.Equal(131473u, Module1.qg(_control));
+            Assert.Equal(131473u, Module1.GetMiscStatus(_control));
             CDialog* dialog = (CDialog*)Module1.@new(16);
             Module1.ConstructDialog(dialog, 70105u, (CWnd*)_control);
             Assert.Equal(70105 & 0xFFFF, ((IntPtr*)dialog)[0].ToInt32());

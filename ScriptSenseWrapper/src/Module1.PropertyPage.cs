@@ -12,7 +12,7 @@ internal partial class Module1
     public static extern unsafe int ConstructDialog(CDialog* dialog, char* templateName, CWnd* parentWindow);
 
     // Returns the managed proxy for the native control, creating it on first use.
-    internal static unsafe CScriptSenseWrapperCtrl.delegate_proxy_type GetDelegateProxy(msclr.delegate_map.@internal.n* map, CScriptSenseWrapperCtrl* nativeTarget)
+    internal static unsafe CScriptSenseWrapperCtrl.delegate_proxy_type GetDelegateProxy(msclr.delegate_map.@internal.delegate_proxy_factory* map, CScriptSenseWrapperCtrl* nativeTarget)
     {
         // The slot must hold a live handle; a zero slot makes FromIntPtr throw.
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)((byte*)map + 4)));
@@ -33,9 +33,9 @@ internal partial class Module1
         *(int*)root = 0;
     }
 
-    internal static unsafe int CreateEditorControl(Microsoft.VisualC.MFC.ai* host, uint dwStyle, tagRECT* rect, CWnd* pParentWnd, int nID)
+    internal static unsafe int CreateEditorControl(Microsoft.VisualC.MFC.CWinFormsControl* host, uint dwStyle, tagRECT* rect, CWnd* pParentWnd, int nID)
     {
-        return rx(host, typeof(ScriptSenseControl.ScriptSenseEditor), dwStyle, rect, pParentWnd, nID);
+        return CWinFormsControl_CreateManagedControl(host, typeof(ScriptSenseControl.ScriptSenseEditor), dwStyle, rect, pParentWnd, nID);
     }
 
     internal static unsafe int IsRegistered(COleObjectFactory* factory)
@@ -61,12 +61,12 @@ internal partial class Module1
 
     internal static unsafe void InitializePropPageFactory(CScriptSenseWrapperPropPage.CScriptSenseWrapperPropPageFactory* factory)
     {
-        abu((COleObjectFactory*)factory);
+        COleObjectFactory_Register((COleObjectFactory*)factory);
     }
 
     internal static unsafe CRuntimeClass* GetBaseRuntimeClass()
     {
-        return acu();
+        return COlePropertyPage_GetThisClass();
     }
 
     // Adds or removes the system registry entries for the property page.
@@ -84,7 +84,7 @@ internal partial class Module1
 
     internal static unsafe void InitializePropPage(CScriptSenseWrapperPropPage* page)
     {
-        acr((COlePropertyPage*)page);
+        COlePropertyPage_Initialize((COlePropertyPage*)page);
     }
 
     internal static unsafe void PropPageDoDataExchange(CScriptSenseWrapperPropPage* page, CDataExchange* pDX)

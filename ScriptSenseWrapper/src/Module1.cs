@@ -17,7 +17,7 @@ internal partial class Module1
 		Control control = null;
 		if (site != null)
 		{
-			control = Module1.nr(site);
+			control = Module1.CWinFormsControlSite_GetControl(site);
 		}
 		return control;
 	}
@@ -31,14 +31,14 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool os(CScriptSenseWrapperCtrl* o)
+	internal unsafe static bool GetSyntaxHighlightingEnabled(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		// With no live window, each getter in this class answers false instead of failing.
 		return Module1.IsLiveWindow(control) && ((ScriptSenseEditor)control).SyntaxHighlightingEnabled;
 	}
 
-	internal unsafe static void ot(CScriptSenseWrapperCtrl* o, [MarshalAs(UnmanagedType.U1)] bool enabled)
+	internal unsafe static void SetSyntaxHighlightingEnabled(CScriptSenseWrapperCtrl* o, [MarshalAs(UnmanagedType.U1)] bool enabled)
 	{
 		Control control = Module1.GetHostedControl(o);
 		// Setters are silently dropped while there is no live window; the value is not kept for
@@ -50,13 +50,13 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool ou(CScriptSenseWrapperCtrl* o)
+	internal unsafe static bool GetLineNumbersEnabled(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		return Module1.IsLiveWindow(control) && ((ScriptSenseEditor)control).LineNumbersEnabled;
 	}
 
-	internal unsafe static void ov(CScriptSenseWrapperCtrl* o, [MarshalAs(UnmanagedType.U1)] bool enabled)
+	internal unsafe static void SetLineNumbersEnabled(CScriptSenseWrapperCtrl* o, [MarshalAs(UnmanagedType.U1)] bool enabled)
 	{
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
@@ -69,7 +69,7 @@ internal partial class Module1
 	/// p must point to a null-terminated UTF-16 string, because new string(char*) reads up to the
 	/// first zero character.
 	/// </summary>
-	internal unsafe static void ox(CScriptSenseWrapperCtrl* o, char* p)
+	internal unsafe static void SetFont(CScriptSenseWrapperCtrl* o, char* p)
 	{
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
@@ -82,30 +82,30 @@ internal partial class Module1
 	/// This accessor reads the site at offset 80 and does no liveness check. It returns null when
 	/// the site is null.
 	/// </summary>
-	internal unsafe static ScriptSenseEditor oz(ai* o)
+	internal unsafe static ScriptSenseEditor CWinFormsControl_GetControl(CWinFormsControl* o)
 	{
 		CWinFormsControlSite* site = *(CWinFormsControlSite**)((byte*)o + 80);
 		Control control = null;
 		if (site != null)
 		{
-			control = Module1.nr(site);
+			control = Module1.CWinFormsControlSite_GetControl(site);
 		}
 		return (ScriptSenseEditor)control;
 	}
 
-	internal unsafe static void pd(CScriptSenseWrapperApp* o)
+	internal unsafe static void DestructApp(CScriptSenseWrapperApp* o)
 	{
-		Module1.vg((CWinApp*)o);
+		Module1.CWinApp_Destruct((CWinApp*)o);
 	}
 
-	internal unsafe static void pf(COleControlModule* o)
+	internal unsafe static void COleControlModule_Destruct(COleControlModule* o)
 	{
-		Module1.vg((CWinApp*)o);
+		Module1.CWinApp_Destruct((CWinApp*)o);
 	}
 
-	internal unsafe static int ph(CScriptSenseWrapperApp* o)
+	internal unsafe static int InitInstance(CScriptSenseWrapperApp* o)
 	{
-		int num = Module1.vf((COleControlModule*)o);
+		int num = Module1.COleControlModule_InitInstance((COleControlModule*)o);
 		int result;
 		// The module-state field and the container setting are changed only when the base call
 		// returned nonzero. A zero result is passed back without touching either.
@@ -123,29 +123,29 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static int pi(CScriptSenseWrapperApp* o)
+	internal unsafe static int ExitInstance(CScriptSenseWrapperApp* o)
 	{
-		return Module1.ve((COleControlModule*)o);
+		return Module1.COleControlModule_ExitInstance((COleControlModule*)o);
 	}
 
-	internal unsafe static void pj(CObject* o, CDumpContext* dc)
-	{
-	}
-
-	internal unsafe static void pk(CObject* o)
+	internal unsafe static void Dump(CObject* o, CDumpContext* dc)
 	{
 	}
 
-	internal unsafe static void pl(CObject* o, CArchive* ar)
+	internal unsafe static void AssertValid(CObject* o)
 	{
 	}
 
-	internal unsafe static void pm(void* p)
+	internal unsafe static void Serialize(CObject* o, CArchive* ar)
+	{
+	}
+
+	internal unsafe static void Delete(void* p)
 	{
 		delete(p);
 	}
 
-	internal unsafe static void pn(CControlCreationInfoEx* o)
+	internal unsafe static void CControlCreationInfoEx_Destruct(CControlCreationInfoEx* o)
 	{
 		// The slot at offset 4 holds a GCHandle stored as a 32-bit int. After the handle is freed,
 		// the slot is zeroed so no stale handle value stays behind.
@@ -154,12 +154,12 @@ internal partial class Module1
 		*(int*)((byte*)o + 4) = 0;
 	}
 
-	internal unsafe static void pp(CScriptSenseWrapperCtrl.CScriptSenseWrapperCtrlFactory* o)
+	internal unsafe static void InitializeControlFactory(CScriptSenseWrapperCtrl.CScriptSenseWrapperCtrlFactory* o)
 	{
-		Module1.abu((COleObjectFactory*)o);
+		Module1.COleObjectFactory_Register((COleObjectFactory*)o);
 	}
 
-	internal unsafe static CObject* pq()
+	internal unsafe static CObject* CreateObject()
 	{
 		// 572 bytes are allocated for the native control object. The slots read at offsets 548 and
 		// 552 fall inside that block.
@@ -170,7 +170,7 @@ internal partial class Module1
 		{
 			if (ptr != null)
 			{
-				ptr2 = Module1.qi(ptr);
+				ptr2 = Module1.ConstructControl(ptr);
 				flag = true;
 			}
 			else
@@ -181,24 +181,24 @@ internal partial class Module1
 		}
 		finally
 		{
-			// flag stays false only if qi throws. In that case the raw block is released here, so
-			// a failed construction does not leak it.
+			// flag stays false only if ConstructControl throws. In that case the raw block is released here,
+			// so a failed construction does not leak it.
 			if (!flag)
 			{
-				Module1.pm(ptr);
+				Module1.Delete(ptr);
 			}
 		}
 		return (CObject*)ptr2;
 	}
 
-	internal unsafe static CRuntimeClass* pr()
+	internal unsafe static CRuntimeClass* GetControlBaseRuntimeClass()
 	{
-		return Module1.abt();
+		return Module1.COleControl_GetThisClass();
 	}
 
-	internal unsafe static AFX_MSGMAP* pt(CScriptSenseWrapperCtrl* o)
+	internal unsafe static AFX_MSGMAP* GetMessageMap(CScriptSenseWrapperCtrl* o)
 	{
-		return Module1.pu();
+		return Module1.GetThisMessageMap();
 	}
 
 	internal unsafe static uint qb(CScriptSenseWrapperCtrl* o)
@@ -211,17 +211,17 @@ internal partial class Module1
 		return 1U;
 	}
 
-	internal unsafe static uint qg(CScriptSenseWrapperCtrl* o)
+	internal unsafe static uint GetMiscStatus(CScriptSenseWrapperCtrl* o)
 	{
 		return 131473U;
 	}
 
-	internal unsafe static void qk(ai* o)
+	internal unsafe static void CWinFormsControl_Destruct(CWinFormsControl* o)
 	{
-		Module1.abx((CWnd*)o);
+		Module1.CWnd_Destruct((CWnd*)o);
 	}
 
-	internal unsafe static void qm(CScriptSenseWrapperCtrl* o, CDC* pdc, CRect* rcBounds, CRect* rcInvalid)
+	internal unsafe static void OnDraw(CScriptSenseWrapperCtrl* o, CDC* pdc, CRect* rcBounds, CRect* rcInvalid)
 	{
 		// The DC and rectangles are not drawn into. The hosted control is invalidated so it
 		// repaints itself. A null DC does nothing.
@@ -235,17 +235,17 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void qo(CScriptSenseWrapperCtrl* o)
+	internal unsafe static void OnResetState(CScriptSenseWrapperCtrl* o)
 	{
-		Module1.abl((COleControl*)o);
+		Module1.COleControl_OnResetState((COleControl*)o);
 	}
 
-	internal unsafe static int qp(CScriptSenseWrapperCtrl* o, char* lpszClassName, char* lpszWindowName, uint dwStyle, tagRECT* rect, CWnd* pParentWnd, uint nID, CCreateContext* pContext)
+	internal unsafe static int Create(CScriptSenseWrapperCtrl* o, char* lpszClassName, char* lpszWindowName, uint dwStyle, tagRECT* rect, CWnd* pParentWnd, uint nID, CCreateContext* pContext)
 	{
-		return Module1.abh((CWnd*)o, lpszClassName, lpszWindowName, dwStyle, rect, pParentWnd, nID, pContext);
+		return Module1.CWnd_Create((CWnd*)o, lpszClassName, lpszWindowName, dwStyle, rect, pParentWnd, nID, pContext);
 	}
 
-	internal unsafe static void qr(CScriptSenseWrapperCtrl* o, int nLine)
+	internal unsafe static void HighlightLineAsError(CScriptSenseWrapperCtrl* o, int nLine)
 	{
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
@@ -254,7 +254,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void qs(CScriptSenseWrapperCtrl* o)
+	internal unsafe static void GoToRequestedDefinition(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
@@ -263,7 +263,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static int qt(CScriptSenseWrapperCtrl* o)
+	internal unsafe static int CreateScriptSenseService(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
@@ -279,7 +279,7 @@ internal partial class Module1
 		return 0;
 	}
 
-	internal unsafe static void qu(CScriptSenseWrapperCtrl* o)
+	internal unsafe static void Copy(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
@@ -288,7 +288,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void qv(CScriptSenseWrapperCtrl* o)
+	internal unsafe static void Paste(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
@@ -297,7 +297,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void qw(CScriptSenseWrapperCtrl* o)
+	internal unsafe static void Cut(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
@@ -307,28 +307,28 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool qx(CScriptSenseWrapperCtrl* o)
+	internal unsafe static bool CanCopy(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		return Module1.IsLiveWindow(control) && ((ScriptSenseEditor)control).CanCopy;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool qy(CScriptSenseWrapperCtrl* o)
+	internal unsafe static bool CanPaste(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		return Module1.IsLiveWindow(control) && ((ScriptSenseEditor)control).CanPaste;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool qz(CScriptSenseWrapperCtrl* o)
+	internal unsafe static bool CanCut(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		return Module1.IsLiveWindow(control) && ((ScriptSenseEditor)control).CanCut;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool ra(CScriptSenseWrapperCtrl* o)
+	internal unsafe static bool IsFindInNextRequested(CScriptSenseWrapperCtrl* o)
 	{
 		bool result;
 		Control control = Module1.GetHostedControl(o);
@@ -352,7 +352,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool rb(CScriptSenseWrapperCtrl* o)
+	internal unsafe static bool IsGoToDefinitionRequested(CScriptSenseWrapperCtrl* o)
 	{
 		bool result;
 		Control control = Module1.GetHostedControl(o);
@@ -375,7 +375,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void rc(CScriptSenseWrapperCtrl* o)
+	internal unsafe static void Undo(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
@@ -384,7 +384,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void rd(CScriptSenseWrapperCtrl* o)
+	internal unsafe static void Redo(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
@@ -394,20 +394,20 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool re(CScriptSenseWrapperCtrl* o)
+	internal unsafe static bool CanUndo(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		return Module1.IsLiveWindow(control) && ((ScriptSenseEditor)control).CanUndo;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool rf(CScriptSenseWrapperCtrl* o)
+	internal unsafe static bool CanRedo(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		return Module1.IsLiveWindow(control) && ((ScriptSenseEditor)control).CanRedo;
 	}
 
-	internal unsafe static void rg(CScriptSenseWrapperCtrl* o)
+	internal unsafe static void ShowGoToDlg(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
@@ -417,14 +417,14 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool rh(CScriptSenseWrapperCtrl* o, int action)
+	internal unsafe static bool ShowFindReplaceDlg(CScriptSenseWrapperCtrl* o, int action)
 	{
 		Control control = Module1.GetHostedControl(o);
 		// False means either there is no live window or the editor's dialog call returned false.
 		return Module1.IsLiveWindow(control) && ((ScriptSenseEditor)control).ShowFindReplaceDlg(action);
 	}
 
-	internal unsafe static void ri(CScriptSenseWrapperCtrl* o)
+	internal unsafe static void CloseFindReplaceDlgAndResetState(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
@@ -433,7 +433,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void rj(CScriptSenseWrapperCtrl* o)
+	internal unsafe static void ToggleBookmark(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
@@ -442,7 +442,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void rk(CScriptSenseWrapperCtrl* o)
+	internal unsafe static void ClearMarks(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
@@ -451,7 +451,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void rl(CScriptSenseWrapperCtrl* o)
+	internal unsafe static void Refresh(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
@@ -460,10 +460,10 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void rn(CScriptSenseWrapperCtrl* o, uint nState, CWnd* pWndOther, int bMinimized)
+	internal unsafe static void OnActivate(CScriptSenseWrapperCtrl* o, uint nState, CWnd* pWndOther, int bMinimized)
 	{
 		// The base activation handling runs first, and the editor is refreshed afterwards.
-		Module1.abc((CWnd*)o);
+		Module1.CWnd_OnActivate((CWnd*)o);
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
 		{
@@ -471,7 +471,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void rq(CScriptSenseWrapperCtrl* o)
+	internal unsafe static void OnDestroy(CScriptSenseWrapperCtrl* o)
 	{
 		Control control = Module1.GetHostedControl(o);
 		// Teardown checks only for a non-null control, not a live window, so cleanup still runs
@@ -493,11 +493,11 @@ internal partial class Module1
 			}
 		}
 		// The base destroy step always runs last, even when no control was hosted.
-		Module1.aba((COleControl*)o);
+		Module1.COleControl_OnDestroy((COleControl*)o);
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void rr(an* o)
+	internal unsafe static void FreeHandle(an* o)
 	{
 		// The slot holds a GCHandle as an int. It is freed and then zeroed, so the old handle
 		// value is not left in the slot.
@@ -507,7 +507,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void rs(ah* o)
+	internal unsafe static void FreeHandle(ah* o)
 	{
 		// Same as above: free the handle stored in the slot, then clear the slot.
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)o));

@@ -83,7 +83,7 @@ namespace Microsoft.VisualC.MFC
     /// is the editor's, with the editor's site at +80.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Size = 104)]
-    internal struct ai
+    internal struct CWinFormsControl
     {
         internal const int SiteOffset = 80;
     }
@@ -96,13 +96,13 @@ internal partial class Module1
     /// <summary>
     /// The constructor: the service's slot holds an allocated GCHandle before anything reads it.
     /// </summary>
-    internal static unsafe CScriptSenseWrapperCtrl* qi(CScriptSenseWrapperCtrl* o)
+    internal static unsafe CScriptSenseWrapperCtrl* ConstructControl(CScriptSenseWrapperCtrl* o)
     {
         *(int*)((byte*)o + CScriptSenseWrapperCtrl.ServiceSlotOffset) = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToInt32();
         return o;
     }
 
-    internal static unsafe AFX_MSGMAP* pu()
+    internal static unsafe AFX_MSGMAP* GetThisMessageMap()
     {
         return (AFX_MSGMAP*)MessageMap;
     }

@@ -27,8 +27,8 @@ namespace ScriptSenseHost
             Control window = Control.FromHandle(new IntPtr(*(int*)((byte*)control + 32)));
             site.Resize += (s, e) => window.Size = site.ClientSize;
             Wrapper wrapper = new Wrapper(control);
-            Module1.ot(control, true);
-            Module1.ov(control, true);
+            Module1.SetSyntaxHighlightingEnabled(control, true);
+            Module1.SetLineNumbersEnabled(control, true);
             wrapper.SetScriptSenseEnabled(true);
             if (args.Length > 0)
             {
@@ -36,26 +36,26 @@ namespace ScriptSenseHost
             }
 
             ToolStripMenuItem edit = new ToolStripMenuItem("&Edit");
-            edit.DropDownItems.Add("Cu&t", null, (s, e) => Module1.qw(control));
-            edit.DropDownItems.Add("&Copy", null, (s, e) => Module1.qu(control));
-            edit.DropDownItems.Add("&Paste", null, (s, e) => Module1.qv(control));
-            edit.DropDownItems.Add("&Undo", null, (s, e) => Module1.rc(control));
-            edit.DropDownItems.Add("&Redo", null, (s, e) => Module1.rd(control));
+            edit.DropDownItems.Add("Cu&t", null, (s, e) => Module1.Cut(control));
+            edit.DropDownItems.Add("&Copy", null, (s, e) => Module1.Copy(control));
+            edit.DropDownItems.Add("&Paste", null, (s, e) => Module1.Paste(control));
+            edit.DropDownItems.Add("&Undo", null, (s, e) => Module1.Undo(control));
+            edit.DropDownItems.Add("&Redo", null, (s, e) => Module1.Redo(control));
             edit.DropDownOpening += (s, e) =>
             {
-                edit.DropDownItems[0].Enabled = Module1.qz(control);
-                edit.DropDownItems[1].Enabled = Module1.qx(control);
-                edit.DropDownItems[2].Enabled = Module1.qy(control);
-                edit.DropDownItems[3].Enabled = Module1.re(control);
-                edit.DropDownItems[4].Enabled = Module1.rf(control);
+                edit.DropDownItems[0].Enabled = Module1.CanCut(control);
+                edit.DropDownItems[1].Enabled = Module1.CanCopy(control);
+                edit.DropDownItems[2].Enabled = Module1.CanPaste(control);
+                edit.DropDownItems[3].Enabled = Module1.CanUndo(control);
+                edit.DropDownItems[4].Enabled = Module1.CanRedo(control);
             };
             ToolStripMenuItem search = new ToolStripMenuItem("&Search");
-            search.DropDownItems.Add("&Find...", null, (s, e) => Module1.rh(control, 0));
-            search.DropDownItems.Add("&Replace...", null, (s, e) => Module1.rh(control, 1));
-            search.DropDownItems.Add("&Mark...", null, (s, e) => Module1.rh(control, 2));
-            search.DropDownItems.Add("C&lear Marks", null, (s, e) => Module1.rk(control));
-            search.DropDownItems.Add("&Go To...", null, (s, e) => Module1.rg(control));
-            search.DropDownItems.Add("Toggle &Bookmark", null, (s, e) => Module1.rj(control));
+            search.DropDownItems.Add("&Find...", null, (s, e) => Module1.ShowFindReplaceDlg(control, 0));
+            search.DropDownItems.Add("&Replace...", null, (s, e) => Module1.ShowFindReplaceDlg(control, 1));
+            search.DropDownItems.Add("&Mark...", null, (s, e) => Module1.ShowFindReplaceDlg(control, 2));
+            search.DropDownItems.Add("C&lear Marks", null, (s, e) => Module1.ClearMarks(control));
+            search.DropDownItems.Add("&Go To...", null, (s, e) => Module1.ShowGoToDlg(control));
+            search.DropDownItems.Add("Toggle &Bookmark", null, (s, e) => Module1.ToggleBookmark(control));
             menu.Items.Add(edit);
             menu.Items.Add(search);
 
@@ -64,14 +64,14 @@ namespace ScriptSenseHost
             Timer poll = new Timer { Interval = 200 };
             poll.Tick += (s, e) =>
             {
-                if (Module1.rb(control))
+                if (Module1.IsGoToDefinitionRequested(control))
                 {
-                    Module1.qs(control);
+                    Module1.GoToRequestedDefinition(control);
                 }
-                Module1.ra(control);
+                Module1.IsFindInNextRequested(control);
             };
             poll.Start();
-            form.FormClosed += (s, e) => Module1.rq(control);
+            form.FormClosed += (s, e) => Module1.OnDestroy(control);
             Application.Run(form);
         }
     }

@@ -85,7 +85,7 @@ internal partial class Module1
     /// <summary>
     /// CWinFormsControlSite's control; only the low half of the site is read.
     /// </summary>
-    internal static unsafe Control nr(CWinFormsControlSite* site)
+    internal static unsafe Control CWinFormsControlSite_GetControl(CWinFormsControlSite* site)
     {
         int index = (int)(long)site;
         return index > 0 && index <= Sites.Count ? Sites[index - 1] : null;
@@ -96,20 +96,20 @@ internal partial class Module1
     /// (the container keeps the control's window at the rectangle's size), whose site and window
     /// handle the holder keeps; the site goes when the control's window does.
     /// </summary>
-    internal static unsafe int rx(ai* host, Type type, uint dwStyle, tagRECT* rect, CWnd* pParentWnd, int nID)
+    internal static unsafe int CWinFormsControl_CreateManagedControl(CWinFormsControl* host, Type type, uint dwStyle, tagRECT* rect, CWnd* pParentWnd, int nID)
     {
         Control control = (Control)Activator.CreateInstance(type);
         control.Dock = DockStyle.Fill;
         WindowOf(pParentWnd).Controls.Add(control);
         Sites.Add(control);
         IntPtr holder = (IntPtr)host;
-        *(int*)((byte*)host + ai.SiteOffset) = Sites.Count;
+        *(int*)((byte*)host + CWinFormsControl.SiteOffset) = Sites.Count;
         *(int*)((byte*)host + 32) = control.Handle.ToInt32();
         control.HandleDestroyed += (s, e) =>
         {
             if (!control.RecreatingHandle)
             {
-                Marshal.WriteInt32(holder, ai.SiteOffset, 0);
+                Marshal.WriteInt32(holder, CWinFormsControl.SiteOffset, 0);
             }
         };
         return 1;
@@ -118,7 +118,7 @@ internal partial class Module1
     /// <summary>
     /// CWnd::Create: a child window of the parent, or a top-level one without a parent.
     /// </summary>
-    internal static unsafe int abh(CWnd* o, char* lpszClassName, char* lpszWindowName, uint dwStyle, tagRECT* rect, CWnd* pParentWnd, uint nID, CCreateContext* pContext)
+    internal static unsafe int CWnd_Create(CWnd* o, char* lpszClassName, char* lpszWindowName, uint dwStyle, tagRECT* rect, CWnd* pParentWnd, uint nID, CCreateContext* pContext)
     {
         Control window = new UserControl();
         window.SetBounds(rect->left, rect->top, rect->right - rect->left, rect->bottom - rect->top);
@@ -134,7 +134,7 @@ internal partial class Module1
     /// <summary>
     /// CWnd's destructor: its window, if it still has one, is destroyed.
     /// </summary>
-    internal static unsafe void abx(CWnd* o)
+    internal static unsafe void CWnd_Destruct(CWnd* o)
     {
         Control window = WindowOf(o);
         if (window != null)
@@ -144,32 +144,32 @@ internal partial class Module1
         *(int*)((byte*)o + 32) = 0;
     }
 
-    internal static unsafe void abc(CWnd* o)
+    internal static unsafe void CWnd_OnActivate(CWnd* o)
     {
     }
 
-    internal static unsafe void aba(COleControl* o)
+    internal static unsafe void COleControl_OnDestroy(COleControl* o)
     {
     }
 
-    internal static unsafe void abl(COleControl* o)
+    internal static unsafe void COleControl_OnResetState(COleControl* o)
     {
     }
 
-    internal static unsafe void acr(COlePropertyPage* o)
+    internal static unsafe void COlePropertyPage_Initialize(COlePropertyPage* o)
     {
     }
 
-    internal static unsafe void vg(CWinApp* o)
+    internal static unsafe void CWinApp_Destruct(CWinApp* o)
     {
     }
 
-    internal static unsafe int vf(COleControlModule* o)
+    internal static unsafe int COleControlModule_InitInstance(COleControlModule* o)
     {
         return 1;
     }
 
-    internal static unsafe int ve(COleControlModule* o)
+    internal static unsafe int COleControlModule_ExitInstance(COleControlModule* o)
     {
         return 0;
     }
@@ -177,17 +177,17 @@ internal partial class Module1
     /// <summary>
     /// COleObjectFactory::Register: the factory is marked registered (+36).
     /// </summary>
-    internal static unsafe void abu(COleObjectFactory* o)
+    internal static unsafe void COleObjectFactory_Register(COleObjectFactory* o)
     {
         *(int*)((byte*)o + 36) = 1;
     }
 
-    internal static unsafe CRuntimeClass* abt()
+    internal static unsafe CRuntimeClass* COleControl_GetThisClass()
     {
         return (CRuntimeClass*)RuntimeClasses;
     }
 
-    internal static unsafe CRuntimeClass* acu()
+    internal static unsafe CRuntimeClass* COlePropertyPage_GetThisClass()
     {
         return (CRuntimeClass*)(RuntimeClasses + 8);
     }
@@ -217,20 +217,20 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// What MFC does when a container creates the control in its window: the object (pq), its
-    /// window (qp), the editor hosted in m_ctrl (CreateEditorControl), then qt, which attaches
-    /// the ScriptSense service.
+    /// What MFC does when a container creates the control in its window: the object (CreateObject),
+    /// its window (Create), the editor hosted in m_ctrl (CreateEditorControl), then
+    /// CreateScriptSenseService, which attaches the ScriptSense service.
     /// </summary>
     internal static unsafe CScriptSenseWrapperCtrl* CreateControl(IntPtr containerWindow, int width, int height)
     {
         const uint WS_CHILD_VISIBLE = 0x50000000;
-        CScriptSenseWrapperCtrl* control = (CScriptSenseWrapperCtrl*)pq();
+        CScriptSenseWrapperCtrl* control = (CScriptSenseWrapperCtrl*)CreateObject();
         CWnd* container = (CWnd*)@new((uint)sizeof(CWnd));
         *(int*)((byte*)container + 32) = containerWindow.ToInt32();
         tagRECT rect = new tagRECT { right = width, bottom = height };
-        qp(control, null, null, WS_CHILD_VISIBLE, &rect, container, 1, null);
-        CreateEditorControl((ai*)((byte*)control + CScriptSenseWrapperCtrl.HolderOffset), WS_CHILD_VISIBLE, &rect, (CWnd*)control, 1);
-        qt(control);
+        Create(control, null, null, WS_CHILD_VISIBLE, &rect, container, 1, null);
+        CreateEditorControl((CWinFormsControl*)((byte*)control + CScriptSenseWrapperCtrl.HolderOffset), WS_CHILD_VISIBLE, &rect, (CWnd*)control, 1);
+        CreateScriptSenseService(control);
         delete(container);
         return control;
     }
@@ -243,16 +243,16 @@ namespace Microsoft.VisualC.MFC
     /// </summary>
     internal unsafe class CWinFormsControl<T> where T : Control
     {
-        private readonly ai* _holder;
+        private readonly CWinFormsControl* _holder;
 
-        internal CWinFormsControl(ai* holder)
+        internal CWinFormsControl(CWinFormsControl* holder)
         {
             _holder = holder;
         }
 
         public T GetControl()
         {
-            return (T)Module1.nr(*(CWinFormsControlSite**)((byte*)_holder + ai.SiteOffset));
+            return (T)Module1.CWinFormsControlSite_GetControl(*(CWinFormsControlSite**)((byte*)_holder + CWinFormsControl.SiteOffset));
         }
     }
 }

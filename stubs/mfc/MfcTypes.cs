@@ -43,5 +43,5 @@ namespace msclr.delegate_map.@internal
     /// A delegate map: the GCHandle slot of its proxy at +4.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Size = 8)]
-    internal struct n { }
+    internal struct delegate_proxy_factory { }
 }

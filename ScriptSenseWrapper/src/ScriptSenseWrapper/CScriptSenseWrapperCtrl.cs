@@ -15,7 +15,7 @@ namespace ScriptSenseWrapper
         /// </summary>
         internal unsafe CScriptSenseWrapperCtrl(global::CScriptSenseWrapperCtrl* native)
         {
-            m_ctrl = new CWinFormsControl<ScriptSenseEditor>((ai*)((byte*)native + global::CScriptSenseWrapperCtrl.HolderOffset));
+            m_ctrl = new CWinFormsControl<ScriptSenseEditor>((CWinFormsControl*)((byte*)native + global::CScriptSenseWrapperCtrl.HolderOffset));
         }
 
         /// <summary>
