@@ -38,7 +38,7 @@ namespace Tests
 
         private ScriptSenseEditor Editor
         {
-            get { return Module1.CWinFormsControl_GetControl((CWinFormsControl*)((byte*)_control + 468)); }
+            get { return Module1.CWinFormsControl_GetControl((CWinFormsControl*)((byte*)_control + CScriptSenseWrapperCtrl.HolderOffset)); }
         }
 
         private GCHandle Slot(int offset)
@@ -52,7 +52,7 @@ namespace Tests
             IntPtr window = new IntPtr(*(int*)((byte*)_control + 32));
             Assert.Same(_container, Control.FromHandle(window).Parent);
             Assert.Same(Control.FromHandle(window), Editor.Parent);
-            Assert.IsType<InLineScriptSenseService>(Slot(552).Target);
+            Assert.IsType<InLineScriptSenseService>(Slot(CScriptSenseWrapperCtrl.ServiceSlotOffset).Target);
             Assert.Equal(300, Editor.Height);
             Assert.Equal(400, Editor.Right);
         }
@@ -94,7 +94,7 @@ namespace Tests
         [Fact]
         public void BeforeTheEditorExistsGettersAnswerFalseAndSettersAreDropped()
         {
-            CScriptSenseWrapperCtrl* bare = Module1.ConstructControl((CScriptSenseWrapperCtrl*)Module1.@new(572));
+            CScriptSenseWrapperCtrl* bare = Module1.ConstructControl((CScriptSenseWrapperCtrl*)Module1.@new((uint)sizeof(CScriptSenseWrapperCtrl)));
             Wrapper wrapper = new Wrapper(bare);
             Module1.SetSyntaxHighlightingEnabled(bare, true);
             wrapper.SetReadOnly(true);
@@ -167,7 +167,7 @@ namespace Tests
             editor.ScriptSenseEnabled = true;
             editor.Text = "Dim Gamma\nG";
             Module1.OnDestroy(_control);
-            Assert.Null(Slot(552).Target);
+            Assert.Null(Slot(CScriptSenseWrapperCtrl.ServiceSlotOffset).Target);
             Assert.False(editor.IsHandleCreated);
             Assert.Null(Editor);
             Press(editor, Keys.Control | Keys.Space);
@@ -178,9 +178,9 @@ namespace Tests
             Assert.False(Module1.GetSyntaxHighlightingEnabled(_control) || _wrapper.GetReadOnly());
             Assert.Equal("Dim Gamma\nG", editor.Text);
 
-            Module1.FreeHandle((ah*)((byte*)_control + 552));
-            Assert.Equal(0, *(int*)((byte*)_control + 552));
-            Assert.Throws<InvalidOperationException>(() => Module1.FreeHandle((ah*)((byte*)_control + 552)));
+            Module1.FreeHandle((ah*)((byte*)_control + CScriptSenseWrapperCtrl.ServiceSlotOffset));
+            Assert.Equal(0, *(int*)((byte*)_control + CScriptSenseWrapperCtrl.ServiceSlotOffset));
+            Assert.Throws<InvalidOperationException>(() => Module1.FreeHandle((ah*)((byte*)_control + CScriptSenseWrapperCtrl.ServiceSlotOffset)));
             int* slot = (int*)Module1.@new(8);
             foreach (Action free in new Action[] { () => Module1.FreeHandle((an*)slot), () => Module1.FreeHandle((q*)slot), () => Module1.CControlCreationInfoEx_Destruct((CControlCreationInfoEx*)(slot - 1)) })
             {

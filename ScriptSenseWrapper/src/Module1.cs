@@ -13,7 +13,7 @@ internal partial class Module1
 	{
 		// The hosting site pointer sits at byte offset 548 of the native control object. A null
 		// site gives a null control, and every caller treats that as "no editor".
-		CWinFormsControlSite* site = *(CWinFormsControlSite**)((byte*)o + 548);
+		CWinFormsControlSite* site = *(CWinFormsControlSite**)((byte*)o + CScriptSenseWrapperCtrl.HolderOffset + CWinFormsControl.SiteOffset);
 		Control control = null;
 		if (site != null)
 		{
@@ -27,7 +27,7 @@ internal partial class Module1
 		// Reading Handle creates the window handle if none exists yet. IsWindow then confirms the
 		// handle still names a live window. Every wrapper below goes through this check, so calls
 		// made before creation or after destruction do nothing.
-		return control != null && Module1.IsWindow((HWND__*)(void*)control.Handle) != 0;
+		return control != null && Module1.IsWindow((HWND__*)control.Handle) != 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -84,7 +84,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static ScriptSenseEditor CWinFormsControl_GetControl(CWinFormsControl* o)
 	{
-		CWinFormsControlSite* site = *(CWinFormsControlSite**)((byte*)o + 80);
+		CWinFormsControlSite* site = *(CWinFormsControlSite**)((byte*)o + CWinFormsControl.SiteOffset);
 		Control control = null;
 		if (site != null)
 		{
@@ -105,22 +105,15 @@ internal partial class Module1
 
 	internal unsafe static int InitInstance(CScriptSenseWrapperApp* o)
 	{
-		int num = Module1.COleControlModule_InitInstance((COleControlModule*)o);
-		int result;
+		int initialized = Module1.COleControlModule_InitInstance((COleControlModule*)o);
 		// The module-state field and the container setting are changed only when the base call
 		// returned nonzero. A zero result is passed back without touching either.
-		if (num != 0)
+		if (initialized != 0)
 		{
-			int* ptr = (int*)((byte*)AfxGetModuleState() + 152);
-			*ptr = 0;
+			*(int*)((byte*)AfxGetModuleState() + 152) = 0;
 			AfxEnableControlContainer(0);
-			result = num;
 		}
-		else
-		{
-			result = 0;
-		}
-		return result;
+		return initialized;
 	}
 
 	internal unsafe static int ExitInstance(CScriptSenseWrapperApp* o)
@@ -163,32 +156,32 @@ internal partial class Module1
 	{
 		// 572 bytes are allocated for the native control object. The slots read at offsets 548 and
 		// 552 fall inside that block.
-		CScriptSenseWrapperCtrl* ptr = (CScriptSenseWrapperCtrl*)@new(572u);
-		bool flag = false;
-		CScriptSenseWrapperCtrl* ptr2;
+		CScriptSenseWrapperCtrl* block = (CScriptSenseWrapperCtrl*)@new((uint)sizeof(CScriptSenseWrapperCtrl));
+		bool constructed = false;
+		CScriptSenseWrapperCtrl* control;
 		try
 		{
-			if (ptr != null)
+			if (block != null)
 			{
-				ptr2 = Module1.ConstructControl(ptr);
-				flag = true;
+				control = Module1.ConstructControl(block);
+				constructed = true;
 			}
 			else
 			{
-				ptr2 = null;
-				flag = true;
+				control = null;
+				constructed = true;
 			}
 		}
 		finally
 		{
-			// flag stays false only if ConstructControl throws. In that case the raw block is released here,
-			// so a failed construction does not leak it.
-			if (!flag)
+			// constructed stays false only if ConstructControl throws. In that case the raw block
+			// is released here, so a failed construction does not leak it.
+			if (!constructed)
 			{
-				Module1.Delete(ptr);
+				Module1.Delete(block);
 			}
 		}
-		return (CObject*)ptr2;
+		return (CObject*)control;
 	}
 
 	internal unsafe static CRuntimeClass* GetControlBaseRuntimeClass()
@@ -273,7 +266,7 @@ internal partial class Module1
 			// live.
 			InLineScriptSenseService inLineScriptSenseService = new InLineScriptSenseService((ScriptSenseEditor)control);
 			// On a 32-bit layout, the handle value is read back as an int.
-			GCHandle serviceHandle = GCHandle.FromIntPtr(new IntPtr(*(int*)((byte*)o + 552)));
+			GCHandle serviceHandle = GCHandle.FromIntPtr(new IntPtr(*(int*)((byte*)o + CScriptSenseWrapperCtrl.ServiceSlotOffset)));
 			serviceHandle.Target = inLineScriptSenseService;
 		}
 		return 0;
@@ -330,7 +323,6 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsFindInNextRequested(CScriptSenseWrapperCtrl* o)
 	{
-		bool result;
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
 		{
@@ -342,19 +334,14 @@ internal partial class Module1
 			{
 				editor.IsFindInNextRequested = false;
 			}
-			result = isFindInNextRequested;
+			return isFindInNextRequested;
 		}
-		else
-		{
-			result = false;
-		}
-		return result;
+		return false;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsGoToDefinitionRequested(CScriptSenseWrapperCtrl* o)
 	{
-		bool result;
 		Control control = Module1.GetHostedControl(o);
 		if (Module1.IsLiveWindow(control))
 		{
@@ -366,13 +353,9 @@ internal partial class Module1
 			{
 				editor.IsGoToDefinitionRequested = false;
 			}
-			result = isGoToDefinitionRequested;
+			return isGoToDefinitionRequested;
 		}
-		else
-		{
-			result = false;
-		}
-		return result;
+		return false;
 	}
 
 	internal unsafe static void Undo(CScriptSenseWrapperCtrl* o)
@@ -478,7 +461,7 @@ internal partial class Module1
 		// after the window is gone.
 		if (control != null)
 		{
-			GCHandle serviceHandle = GCHandle.FromIntPtr(new IntPtr(*(int*)((byte*)o + 552)));
+			GCHandle serviceHandle = GCHandle.FromIntPtr(new IntPtr(*(int*)((byte*)o + CScriptSenseWrapperCtrl.ServiceSlotOffset)));
 			// The service detaches itself before the editor's native window is destroyed.
 			if (serviceHandle.Target != null)
 			{

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using EBasicExtensionUtilities;
+using Zallelor.Framework.FindReplaceBox;
 using Wrapper = ScriptSenseWrapper.CScriptSenseWrapperCtrl;
 
 namespace ScriptSenseHost
@@ -50,9 +51,9 @@ namespace ScriptSenseHost
                 edit.DropDownItems[4].Enabled = Module1.CanRedo(control);
             };
             ToolStripMenuItem search = new ToolStripMenuItem("&Search");
-            search.DropDownItems.Add("&Find...", null, (s, e) => Module1.ShowFindReplaceDlg(control, 0));
-            search.DropDownItems.Add("&Replace...", null, (s, e) => Module1.ShowFindReplaceDlg(control, 1));
-            search.DropDownItems.Add("&Mark...", null, (s, e) => Module1.ShowFindReplaceDlg(control, 2));
+            search.DropDownItems.Add("&Find...", null, (s, e) => Module1.ShowFindReplaceDlg(control, (int)FindReplaceAction.Find));
+            search.DropDownItems.Add("&Replace...", null, (s, e) => Module1.ShowFindReplaceDlg(control, (int)FindReplaceAction.Replace));
+            search.DropDownItems.Add("&Mark...", null, (s, e) => Module1.ShowFindReplaceDlg(control, (int)FindReplaceAction.Mark));
             search.DropDownItems.Add("C&lear Marks", null, (s, e) => Module1.ClearMarks(control));
             search.DropDownItems.Add("&Go To...", null, (s, e) => Module1.ShowGoToDlg(control));
             search.DropDownItems.Add("Toggle &Bookmark", null, (s, e) => Module1.ToggleBookmark(control));
