@@ -207,8 +207,7 @@ namespace Zallelor.Framework.FindReplaceBox
 
         private void OnFindReplaceDialog_Move(object sender, EventArgs e)
         {
-            Point location = Location;
-            FindReplaceState.DialogLocationX = location.X;
+            FindReplaceState.DialogLocationX = Location.X;
             FindReplaceState.DialogLocationY = Location.Y;
         }
 
@@ -243,7 +242,7 @@ namespace Zallelor.Framework.FindReplaceBox
             // search here.
             if (sender is Button)
             {
-                if ((sender as Button) == btnAll)
+                if (sender == btnAll)
                 {
                     return;
                 }
@@ -351,9 +350,9 @@ namespace Zallelor.Framework.FindReplaceBox
                     btnNext.Enabled = false;
                     mruReplaceWith.Enabled = false; 
                     cboLookIn.Enabled = false;
-                    // Mark always works on the current document (item 1). Setting the index raises
+                    // Mark always works on the current document. Setting the index raises
                     // SelectedIndexChanged, which writes LookIn back into the shared state.
-                    cboLookIn.SelectedIndex = 1;
+                    cboLookIn.SelectedIndex = (int)FindReplaceLookIn.CurrentDocument;
                     break;
                 case FindReplaceAction.None:
                     foreach (Control control in Controls)
@@ -425,16 +424,16 @@ namespace Zallelor.Framework.FindReplaceBox
         public string CurrentDocumentText
         {
             // Item 1 is always "Current Document", because only item 2 is ever removed.
-            get { return cboLookIn.Items[1].ToString(); }
-            set { cboLookIn.Items[1] = value; }
+            get { return cboLookIn.Items[(int)FindReplaceLookIn.CurrentDocument].ToString(); }
+            set { cboLookIn.Items[(int)FindReplaceLookIn.CurrentDocument] = value; }
         }
 
         public string AllDocumentsText
         {
             // Item 2 is absent when all-documents search is disabled. In that case the getter
             // returns an empty string and the setter appends the item.
-            get { return cboLookIn.Items.Count > 2 ? cboLookIn.Items[2].ToString() : string.Empty; }
-            set { if (cboLookIn.Items.Count > 2) cboLookIn.Items[2] = value; else cboLookIn.Items.Add(value); }
+            get { return cboLookIn.Items.Count > (int)FindReplaceLookIn.AllDocuments ? cboLookIn.Items[(int)FindReplaceLookIn.AllDocuments].ToString() : string.Empty; }
+            set { if (cboLookIn.Items.Count > (int)FindReplaceLookIn.AllDocuments) cboLookIn.Items[(int)FindReplaceLookIn.AllDocuments] = value; else cboLookIn.Items.Add(value); }
         }
 
         public Boolean AppRequestClose { set; get; }
