@@ -19,14 +19,14 @@ namespace Zallelor.EPrime.EStudio.Packages
 		/// </summary>
 		private string AddIndent(int indent)
 		{
-			string str1 = string.Empty;
-			string str2 = "    ";
+			string indentation = string.Empty;
+			string level = "    ";
 
 			for (int i = 0; i < indent; i++)
 			{
-				str1 += str2;
+				indentation += level;
 			}
-			return str1;
+			return indentation;
 		}
 
 		/// <summary>
@@ -187,10 +187,10 @@ namespace Zallelor.EPrime.EStudio.Packages
 		public string BlockCode(string code)
 		{
 			string retVal = string.Empty;
-			string[] splitToken1 = {EBASIC_NEW_LINE};
+			string[] separators = {EBASIC_NEW_LINE};
 			// Only "\n" splits lines, so "\r\n" input leaves a trailing '\r' on each piece; the
 			// Trim below drops it and output always uses "\n" alone.
-			string[] lines = code.Split(splitToken1, StringSplitOptions.None);
+			string[] lines = code.Split(separators, StringSplitOptions.None);
 			int indent = _initialIndent; //open block by default (e.g. within an Autorun script)
 			bool inCommentBlock = false;
         

@@ -52,7 +52,7 @@ namespace Zallelor.EPrime.EStudio.Packages
             {
                 // Compared by reference, so assigning an equal but different Package instance
                 // still marks the header modified.
-                if ((object)_package != value)
+                if (_package != value)
                 {
                     _package = value;
                     SetModifiedFlag(true);
@@ -281,7 +281,7 @@ namespace Zallelor.EPrime.EStudio.Packages
             set
             {
                 // Compared by reference, like Package.
-                if ((object)_version != value)
+                if (_version != value)
                 {
                     _version = value;
                     SetModifiedFlag(true);
@@ -334,7 +334,7 @@ namespace Zallelor.EPrime.EStudio.Packages
         public bool IsModified()
         {
             // has the version changed?
-            if (((object)_version != null) && (_version.IsModified()))
+            if ((_version != null) && (_version.IsModified()))
             {
                 return true;
             }
@@ -348,7 +348,7 @@ namespace Zallelor.EPrime.EStudio.Packages
         /// </summary>
         public void SetModifiedFlag(bool modified)
         {
-            if ((object)_version != null)
+            if (_version != null)
             {
                 _version.SetModifiedFlag(modified);
             }

@@ -70,8 +70,7 @@ namespace Zallelor.EPrime.EStudio.Packages
         public override string ToString()
         {
             // Prints the numeric feature, e.g. Tobii gives "Name [id: 201]".
-            int id = (int)Id;
-            return string.Format("{0} [id: {1}]",Name,id);
+            return string.Format("{0} [id: {1}]",Name,(int)Id);
         }
 
         public static bool operator ==(IndustrialPartner a, IndustrialPartner b)

@@ -87,18 +87,18 @@ namespace Zallelor.EPrime.EStudio.Packages
 				string s = r.ReadToEnd();
 				if (s != null && s.Length > 0)
 				{
-					string os = s.Replace("\r","");
-					os = os.Replace("\n","");
+					string unwrapped = s.Replace("\r","");
+					unwrapped = unwrapped.Replace("\n","");
 					
-					string sl = "<?xml version=\"1.0\" encoding=\"utf-16\"?><Package xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\">";
+					string plainXmlProlog = "<?xml version=\"1.0\" encoding=\"utf-16\"?><Package xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\">";
 					// Line breaks were stripped first so this exact plain XML prolog matches
 					// whatever wrapping the file has. An unencrypted file that starts with it is
 					// treated as an older schema and is never decrypted.
-					if( os.StartsWith(sl, StringComparison.Ordinal) ) 
+					if( unwrapped.StartsWith(plainXmlProlog, StringComparison.Ordinal) ) 
 					{
 						throw new SchemaVersionOlderException();
 					}
-					else if( os.IndexOf("[Header]") >= 0 )
+					else if( unwrapped.IndexOf("[Header]") >= 0 )
 					{
 						throw new LegacyPackageException();
 					}
@@ -106,11 +106,11 @@ namespace Zallelor.EPrime.EStudio.Packages
 					{
 						// Decryption uses the raw text s, not the copy stripped of line breaks, so
 						// whitespace inside the encrypted payload stays intact.
-						string rs = Cryptography.DecryptString(s);
+						string decrypted = Cryptography.DecryptString(s);
 						
-						if (rs != null && rs.Length > 0)
+						if (decrypted != null && decrypted.Length > 0)
 						{
-							pkg = Serialization.LoadObjectFromXml(rs, typeof(Package)) as Package;
+							pkg = Serialization.LoadObjectFromXml(decrypted, typeof(Package)) as Package;
 							if (pkg != null)
 							{
 								// Compare is called on the expected version with the file's
