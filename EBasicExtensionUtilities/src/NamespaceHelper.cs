@@ -97,21 +97,21 @@ namespace EBasicExtensionUtilities
                     // Resource type 10 is RT_RCDATA, so the namespace block is stored as raw data
                     // under the integer ID 103. A failed lookup returns zero, which makes the
                     // following calls fail and drops the file.
-                    IntPtr namespacePointer = FindResource(ebnModuleHandle, INT_IDR_NAMESPACE, 10);
+                    IntPtr namespaceResourceInfo = FindResource(ebnModuleHandle, INT_IDR_NAMESPACE, 10);
 
-                    UInt32 namespaceSize = SizeofResource(ebnModuleHandle, namespacePointer);
-                    IntPtr hGlobal = LoadResource(ebnModuleHandle, namespacePointer);
+                    UInt32 namespaceSize = SizeofResource(ebnModuleHandle, namespaceResourceInfo);
+                    IntPtr hGlobal = LoadResource(ebnModuleHandle, namespaceResourceInfo);
 
-                    Byte[] array = new Byte[namespaceSize];
+                    Byte[] namespaceBytes = new Byte[namespaceSize];
 
                     // The bytes are copied out before FreeLibrary runs in the finally block,
                     // because the resource memory belongs to the mapped module and stops being
                     // valid once it is unloaded.
-                    Marshal.Copy(hGlobal, array, 0, (Int32)namespaceSize);
+                    Marshal.Copy(hGlobal, namespaceBytes, 0, (Int32)namespaceSize);
 
 
                     // The resource is read as ASCII, so bytes above 127 become '?'.
-                    String namespaceBlock = Encoding.ASCII.GetString(array);
+                    String namespaceBlock = Encoding.ASCII.GetString(namespaceBytes);
 
                     returnedContent.Append(String.Format("{0}{1}", namespaceBlock, Environment.NewLine));
                 }
